@@ -1,0 +1,28 @@
+using System;
+
+namespace Rss.Model
+{
+	public sealed class UnixTime
+	{
+		public static DateTime unixOrigin = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+
+		// No accessible constructor, all members are static
+		private UnixTime() 
+		{
+		}
+
+		public static DateTime ToDateTime(int timeT)
+		{
+			return unixOrigin + new TimeSpan((long)timeT * 10000000) + 
+				TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+		}
+
+		public static int FromDateTime(DateTime time)
+		{
+			DateTime clone = new DateTime(time.Ticks);
+			clone = clone - TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+			long elapsedTime = (clone.Ticks - unixOrigin.Ticks);
+			return (int)(elapsedTime / 10000000);
+		}
+	}
+}
