@@ -78,6 +78,11 @@ namespace Rss.Controller
 						break;
 					case "link":
 					case "guid":
+						if (reader.GetAttribute("isPermaLink") == "false")
+						{
+							reader.Skip();	// a guid that is not a permalink is no link
+							break;
+						}
 						string link = reader.ReadElementString().Trim();
                         if (item.Link == null || item.Link == String.Empty)
 						    item.Link = link;

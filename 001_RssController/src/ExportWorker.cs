@@ -4,6 +4,7 @@ using System.Xml;
 using System.Security.Cryptography;
 using System.Collections;
 using Obvenia.Threading;
+using AsyncOperation = Obvenia.Threading.AsyncOperation;
 using System.ComponentModel;
 using Rss.Model;
 

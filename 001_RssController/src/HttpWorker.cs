@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using Obvenia.Threading;
+using AsyncOperation = Obvenia.Threading.AsyncOperation;
 using System.ComponentModel;
 using Rss.Model;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using Obvenia.Threading;
+using AsyncOperation = Obvenia.Threading.AsyncOperation;
 using System.ComponentModel;
 using System.Collections;
 using Rss.Model;

@@ -162,7 +162,7 @@ namespace Rss.Controller
 				}
 			}
 			RssUtil.RssStandard format = RssUtil.ParseChannelFormat(rssFormat, true);
-			if (format != RssUtil.RssStandard.Unknown
+			if (format != RssUtil.RssStandard.Unrecognized
 				&& channel.RssLink == string.Empty)
 			{
 				channel.RssLink = rssLink;

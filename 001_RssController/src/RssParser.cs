@@ -98,7 +98,7 @@ namespace Rss.Controller
             else if(channel.NewsIsFreeId > 0)
             {
                 // If this is a newsisfree channel, ALWAYS refesh every half hour
-                channel.UpdateInterval = RssChannel.PublishInterval.HalfHourly;
+                channel.UpdateInterval = RssChannel.PublishInterval.Every30Min;
             }
 			else
 				channel.UpdateInterval = RssChannel.RssToPublishInterval (udPeriod, udFrequency);
@@ -216,7 +216,7 @@ namespace Rss.Controller
             if (channel.NewsIsFreeId > 0)
             {
                 // If this is a newsisfree channel, ALWAYS refesh every half hour
-                channel.UpdateInterval = RssChannel.PublishInterval.HalfHourly;
+                channel.UpdateInterval = RssChannel.PublishInterval.Every30Min;
             }
             else
             {

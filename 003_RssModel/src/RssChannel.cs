@@ -23,7 +23,8 @@ namespace Rss.Model
 			TwelveHours, 
 			Daily, 
 			Weekly, 
-			Monthly };
+			Monthly,
+			None };
 
 		/// <summary>
 		///		Describes names of each publication interval for query configuration.
@@ -40,7 +41,8 @@ namespace Rss.Model
 			"Every twelve hours", 
 			"Daily",
 			"Weekly", 
-			"Monthly"};
+			"Monthly",
+			"None"};
 
 		public static string ToIntervalName(PublishInterval interval)
 		{

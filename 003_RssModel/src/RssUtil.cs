@@ -76,6 +76,7 @@ namespace Rss.Model
 			string escapeAndMakeGood = "<x>" + xmlFragment + "</x>";
 			XmlValidatingReader reader = new XmlValidatingReader(escapeAndMakeGood, XmlNodeType.Element, ParserContext);
 			reader.ValidationType = ValidationType.None;
+			reader.XmlResolver = new XmlUrlResolver();	// Mono's reader has no resolver by default, so the DTD would not load
 
 			try
 			{

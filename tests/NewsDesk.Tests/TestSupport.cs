@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace NewsDesk.Tests
+{
+	/// <summary>Serves feeds on 127.0.0.1 for the tests; counts requests and honours If-Modified-Since.</summary>
+	public sealed class FeedServer : IDisposable
+	{
+		public class Page
+		{
+			public int Status = 200;
+			public string Body = "";
+			public bool Gzip;
+			public DateTime LastModified = new DateTime(2026, 12, 1, 0, 0, 0, DateTimeKind.Utc);
+		}
+
+		private readonly HttpListener listener = new HttpListener();
+		public readonly Dictionary<string, Page> Pages = new Dictionary<string, Page>();
+		public readonly int Port = FreePort();
+
+		public FeedServer()
+		{
+			listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
+			listener.Start();
+			new Thread(Serve) { IsBackground = true }.Start();
+		}
+
+		public string Url(string path) { return "http://127.0.0.1:" + Port + path; }
+
+		public static int FreePort()
+		{
+			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		private void Serve()
+		{
+			while (listener.IsListening)
+			{
+				HttpListenerContext ctx;
+				try { ctx = listener.GetContext(); } catch (Exception) { return; }
+				Page page;
+				lock (Pages)
+					Pages.TryGetValue(ctx.Request.Url.AbsolutePath, out page);
+				HttpListenerResponse resp = ctx.Response;
+				if (page == null)
+				{
+					resp.StatusCode = 404;
+					resp.Close();
+					continue;
+				}
+				string since = ctx.Request.Headers["If-Modified-Since"];
+				if (since != null && DateTime.Parse(since).ToUniversalTime() >= page.LastModified)
+				{
+					resp.StatusCode = 304;
+					resp.Close();
+					continue;
+				}
+				resp.StatusCode = page.Status;
+				resp.Headers["Last-Modified"] = page.LastModified.ToString("R");
+				byte[] body = Encoding.UTF8.GetBytes(page.Body);
+				if (page.Gzip)
+				{
+					MemoryStream ms = new MemoryStream();
+					using (GZipStream gz = new GZipStream(ms, CompressionMode.Compress))
+						gz.Write(body, 0, body.Length);
+					body = ms.ToArray();
+					resp.Headers["Content-Encoding"] = "gzip";
+				}
+				resp.ContentType = "text/xml";
+				resp.OutputStream.Write(body, 0, body.Length);
+				resp.Close();
+			}
+		}
+
+		public void Dispose() { listener.Close(); }
+	}
+
+	public static class ProgramFiles
+	{
+		/// <summary>
+		/// The code reads its data files beside Application.ExecutablePath, which under the test
+		/// runner is the runner's program: put the shipped files there as an install would.
+		/// </summary>
+		public static void Install()
+		{
+			string target = Path.GetDirectoryName(Application.ExecutablePath);
+			string source = AppDomain.CurrentDomain.BaseDirectory;
+			foreach (string pattern in new[] { "*.dtd", "*.htm", "*.xml", "*.rtf" })
+				foreach (string file in Directory.GetFiles(source, pattern))
+				{
+					string dest = Path.Combine(target, Path.GetFileName(file));
+					if (!File.Exists(dest) || File.ReadAllText(dest) != File.ReadAllText(file))
+						File.Copy(file, dest, true);
+				}
+		}
+	}
+}
