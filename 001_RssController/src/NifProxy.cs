@@ -43,6 +43,10 @@ namespace Rss.Controller
 				if (_proxy == null)
 				{
 					_proxy = (INewsIsFree) XmlRpcProxyGen.Create((typeof(INewsIsFree)));
+					// The NewsIsFreeUrl setting, when given, replaces the address in XmlRpcUrl.
+					string url = System.Configuration.ConfigurationManager.AppSettings["NewsIsFreeUrl"];
+					if (url != null && url != string.Empty)
+						((IXmlRpcProxy) _proxy).Url = url;
 				}
 				return _proxy;
 			}

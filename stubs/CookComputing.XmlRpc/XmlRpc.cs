@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
 using System.Text;
 using System.Xml;
 
@@ -38,6 +39,8 @@ namespace CookComputing.XmlRpc
 		public MappingAction Action { get; }
 	}
 
+	/// <summary>Serializable, since the remoting proxy hands exceptions back through serialization.</summary>
+	[Serializable]
 	public class XmlRpcFaultException : Exception
 	{
 		public XmlRpcFaultException(int faultCode, string faultString)
@@ -45,6 +48,17 @@ namespace CookComputing.XmlRpc
 		{
 			FaultCode = faultCode;
 			FaultString = faultString;
+		}
+		protected XmlRpcFaultException(SerializationInfo info, StreamingContext context) : base(info, context)
+		{
+			FaultCode = info.GetInt32("FaultCode");
+			FaultString = info.GetString("FaultString");
+		}
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("FaultCode", FaultCode);
+			info.AddValue("FaultString", FaultString);
 		}
 		public int FaultCode { get; }
 		public string FaultString { get; }
@@ -273,8 +287,10 @@ namespace CookComputing.XmlRpc
 		}
 	}
 
+	[Serializable]
 	public class XmlRpcTypeMismatchException : Exception
 	{
 		public XmlRpcTypeMismatchException(string message) : base(message) { }
+		protected XmlRpcTypeMismatchException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 }
