@@ -44,7 +44,7 @@ namespace AxSHDocVw
 
 	public class AxWebBrowser : Control, ISupportInitialize
 	{
-		private readonly TextBox view = new TextBox();
+		private readonly RichTextBox view = new RichTextBox();
 		private mshtml.HTMLDocumentClass document;
 
 		public event DWebBrowserEvents2_StatusTextChangeEventHandler StatusTextChange;
@@ -54,9 +54,7 @@ namespace AxSHDocVw
 
 		public AxWebBrowser()
 		{
-			view.Multiline = true;
 			view.ReadOnly = true;
-			view.ScrollBars = ScrollBars.Vertical;
 			view.Dock = DockStyle.Fill;
 			Controls.Add(view);
 		}

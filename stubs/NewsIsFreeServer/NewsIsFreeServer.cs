@@ -75,6 +75,7 @@ namespace NewsIsFreeServer
 				}
 				byte[] body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><methodResponse>" + answer + "</methodResponse>");
 				ctx.Response.ContentType = "text/xml";
+				ctx.Response.KeepAlive = false;
 				ctx.Response.OutputStream.Write(body, 0, body.Length);
 				ctx.Response.Close();
 			}
