@@ -43,10 +43,12 @@ namespace Rss.Controller
 				if (_proxy == null)
 				{
 					_proxy = (INewsIsFree) XmlRpcProxyGen.Create((typeof(INewsIsFree)));
-					// The NewsIsFreeUrl setting, when given, replaces the address in XmlRpcUrl.
-					string url = System.Configuration.ConfigurationManager.AppSettings["NewsIsFreeUrl"];
-					if (url != null && url != string.Empty)
-						((IXmlRpcProxy) _proxy).Url = url;
+					// The NewsIsFreeUrl setting, when given, replaces the address in XmlRpcUrl. It is read
+					// from the config file itself, as Mono's web services can replace AppSettings.
+					System.Configuration.KeyValueConfigurationElement url = System.Configuration.ConfigurationManager
+						.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).AppSettings.Settings["NewsIsFreeUrl"];
+					if (url != null && url.Value != string.Empty)
+						((IXmlRpcProxy) _proxy).Url = url.Value;
 				}
 				return _proxy;
 			}
