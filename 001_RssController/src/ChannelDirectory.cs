@@ -127,8 +127,8 @@ namespace Rss.Controller
 				RssEntityCollection channels = new RssEntityCollection();
 				foreach (RssChannel channel in SearchCategory.Channels)
 				{
-					if ((channel.Title.ToLower().IndexOf(SearchKeywords) != -1) || 
-						(channel.Description.ToLower().IndexOf(SearchKeywords) != -1))
+					if ((channel.Title.ToLower().IndexOf(SearchKeywords.ToLower()) != -1) || 
+						(channel.Description.ToLower().IndexOf(SearchKeywords.ToLower()) != -1))
 					{
 						channels.Add(channel);
 					}

@@ -106,3 +106,27 @@ namespace NewsDesk.Tests
 		}
 	}
 }
+
+namespace NewsDesk.Tests
+{
+	public static class Ui
+	{
+		/// <summary>Runs the message loop until the condition holds, for at most ten seconds.</summary>
+		public static void PumpUntil(Func<bool> condition)
+		{
+			DateTime end = DateTime.Now.AddSeconds(10);
+			while (!condition())
+			{
+				if (DateTime.Now > end)
+					throw new TimeoutException("the condition did not hold in time");
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+		}
+
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			return (T)parent.Controls.Find(name, true)[0];
+		}
+	}
+}
