@@ -130,3 +130,96 @@ namespace NewsDesk.Tests
 		}
 	}
 }
+
+namespace NewsDesk.Tests
+{
+	public static class Dialogs
+	{
+		/// <summary>Runs the action on the next modal dialog that opens; the action returns true when done with it.</summary>
+		public static void When(Func<Form, bool> action)
+		{
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f.Modal && f.Visible)
+					{
+						if (action(f))
+							timer.Stop();
+						return;
+					}
+			};
+			timer.Start();
+		}
+
+		public static bool Click(Form dialog, string text)
+		{
+			foreach (Button b in All<Button>(dialog))
+				if (b.Text.Replace("&", "") == text)
+				{
+					b.PerformClick();
+					return true;
+				}
+			return false;
+		}
+
+		public static System.Collections.Generic.List<T> All<T>(Control parent) where T : Control
+		{
+			System.Collections.Generic.List<T> found = new System.Collections.Generic.List<T>();
+			foreach (Control c in parent.Controls)
+			{
+				if (c is T)
+					found.Add((T)c);
+				found.AddRange(All<T>(c));
+			}
+			return found;
+		}
+	}
+
+	/// <summary>A small SMTP listener on 127.0.0.1 that keeps what it is sent.</summary>
+	public sealed class SmtpSink : IDisposable
+	{
+		private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		public readonly List<string> Lines = new List<string>();
+		public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+
+		public SmtpSink()
+		{
+			listener.Start();
+			new Thread(Serve) { IsBackground = true }.Start();
+		}
+
+		private void Serve()
+		{
+			try
+			{
+				while (true)
+					using (TcpClient client = listener.AcceptTcpClient())
+					{
+						StreamReader reader = new StreamReader(client.GetStream());
+						StreamWriter writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+						writer.WriteLine("220 test");
+						bool data = false;
+						string line;
+						while ((line = reader.ReadLine()) != null)
+						{
+							lock (Lines) Lines.Add(line);
+							if (data)
+							{
+								if (line == ".") { data = false; writer.WriteLine("250 queued"); }
+								continue;
+							}
+							string verb = line.Split(' ')[0].ToUpper();
+							if (verb == "DATA") { data = true; writer.WriteLine("354 go on"); }
+							else if (verb == "QUIT") { writer.WriteLine("221 bye"); break; }
+							else writer.WriteLine("250 ok");
+						}
+					}
+			}
+			catch (Exception) { }
+		}
+
+		public void Dispose() { listener.Stop(); }
+	}
+}
