@@ -934,7 +934,7 @@ namespace Rss.View
 	}
 
 	/// <summary>A plain dialog with a labelled control a row, and OK and Cancel.</summary>
-	internal class FieldsDialog : Form
+	public class FieldsDialog : Form
 	{
 		public delegate bool Checker();
 		public Checker Check;
