@@ -97,7 +97,7 @@ namespace Rss.View {
 			// resize panel control to fit within panel
 			System.Drawing.Graphics gr = sbdievent.Graphics;
 			// The clip bounds are float; Truncate drops fractions, so an X of 10.7 becomes 10.
-			System.Drawing.Rectangle vcb = System.Drawing.Rectangle.Truncate(gr.VisibleClipBounds);
+			System.Drawing.Rectangle vcb = System.Drawing.Rectangle.Intersect(System.Drawing.Rectangle.Truncate(gr.VisibleClipBounds), sbdievent.Bounds);	// Mono does not clip to the panel
 			backdrop.Location = vcb.Location;
 			backdrop.Height = vcb.Height;
 			backdrop.Width = vcb.Width;

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 
 using log4net;
+using Rss.View;
 
 namespace NewsDesk
 {

@@ -183,6 +183,11 @@ namespace NewsDesk
 		{
 			// Required for Windows Form Designer support
 			InitializeComponent();
+			// The UpdateUrl setting, when given, replaces the update address above.
+			System.Configuration.KeyValueConfigurationElement updateUrl = System.Configuration.ConfigurationManager
+				.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).AppSettings.Settings["UpdateUrl"];
+			if (updateUrl != null && updateUrl.Value != string.Empty)
+				appUpdater.UpdateUrl = updateUrl.Value;
 
 			// Initialize application command manager
 			InitializeCommandManager();

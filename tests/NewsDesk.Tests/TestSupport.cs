@@ -23,10 +23,13 @@ namespace NewsDesk.Tests
 
 		private readonly HttpListener listener = new HttpListener();
 		public readonly Dictionary<string, Page> Pages = new Dictionary<string, Page>();
-		public readonly int Port = FreePort();
+		public readonly int Port;
 
-		public FeedServer()
+		public FeedServer() : this(FreePort()) { }
+
+		public FeedServer(int port)
 		{
+			Port = port;
 			listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
 			listener.Start();
 			new Thread(Serve) { IsBackground = true }.Start();
@@ -112,9 +115,9 @@ namespace NewsDesk.Tests
 	public static class Ui
 	{
 		/// <summary>Runs the message loop until the condition holds, for at most ten seconds.</summary>
-		public static void PumpUntil(Func<bool> condition)
+		public static void PumpUntil(Func<bool> condition, int seconds = 10)
 		{
-			DateTime end = DateTime.Now.AddSeconds(10);
+			DateTime end = DateTime.Now.AddSeconds(seconds);
 			while (!condition())
 			{
 				if (DateTime.Now > end)
