@@ -89,7 +89,16 @@ namespace Obvenia.Threading
 			if (target == null || !target.InvokeRequired)
 				dlg.DynamicInvoke(args);
 			else
-				target.BeginInvoke(dlg, args);
+			{
+				try
+				{
+					target.BeginInvoke(dlg, args);
+				}
+				catch (InvalidOperationException)
+				{
+					// the target's window is gone, so there is nobody left to tell
+				}
+			}
 		}
 	}
 }
