@@ -347,9 +347,7 @@ namespace Rss.View
 			selectedService = service;
 			selectedChannel = selected == null || selected.Tag is RssService ? null : channel;
 			FillHeadlines();
-			SelectedHeadline = listView.Items.Count > 0 ? headline : null;
-			if (selectedHeadline != null && !ListHolds(selectedHeadline))
-				selectedHeadline = null;
+			SelectedHeadline = ListHolds(headline) ? headline : null;
 		}
 
 		private bool ListHolds(RssItem item)
@@ -524,7 +522,7 @@ namespace Rss.View
 			worker.ChannelUpdated += new NewsWorker.ChannelUpdateEvent(OnChannelUpdated);
 			worker.Completed += new EventHandler(OnRefreshDone);
 			worker.Cancelled += new EventHandler(OnRefreshDone);
-			worker.Failed += new ThreadExceptionEventHandler(OnRefreshFailed);
+			worker.Failed += new ThreadExceptionEventHandler(OnRefreshDone);
 			if (RefreshStarted != null)
 				RefreshStarted(this, new RefreshEventArgs());
 			worker.Start();
@@ -546,11 +544,6 @@ namespace Rss.View
 			RefreshNodeText(channel);
 			if (channel == selectedChannel)
 				UpdateForm();
-		}
-
-		private void OnRefreshFailed(object sender, ThreadExceptionEventArgs e)
-		{
-			OnRefreshDone(sender, e);
 		}
 
 		private void OnRefreshDone(object sender, EventArgs e)
@@ -878,7 +871,7 @@ namespace Rss.View
 			if (dlg.ShowDialog(this) != DialogResult.OK)
 				return;
 			string format = offerOcs && dlg.FilterIndex == 2 ? "OCS" : "OPML";
-			exportWorker = new ExportWorker(this, services, dlg.FileName, format, Prefs == null ? "NewsDesk" : Application.ProductName + " channels");
+			exportWorker = new ExportWorker(this, services, dlg.FileName, format, Application.ProductName + " channels");
 			exportWorker.Progress += new ExportWorker.ProgressEvent(OnTransferProgress);
 			exportWorker.Completed += new EventHandler(OnExportDone);
 			exportWorker.Failed += new ThreadExceptionEventHandler(OnExportDone);
