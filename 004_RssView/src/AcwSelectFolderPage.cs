@@ -91,7 +91,7 @@ namespace Rss.View
 			return true;
 		}
 
-		/// <summary>Adds the selected channels that the category does not already hold.</summary>
+		/// <summary>Adds the selected channels to the chosen or the new category.</summary>
 		protected internal override bool SavePage()
 		{
 			RssService destination;
@@ -103,14 +103,7 @@ namespace Rss.View
 			else
 				destination = (RssService)categoryCombo.SelectedItem;
 			foreach (RssChannel channel in State.SelectedChannels)
-			{
-				bool known = false;
-				foreach (RssChannel existing in destination.Channels)
-					known |= (channel.RssLink != string.Empty && existing.RssLink == channel.RssLink)
-						|| (channel.NewsIsFreeId != 0 && existing.NewsIsFreeId == channel.NewsIsFreeId);
-				if (!known)
-					destination.Channels.Add(channel);
-			}
+				destination.Channels.Add(channel);
 			State.DestinationFolder = destination;
 			return true;
 		}

@@ -89,6 +89,7 @@ namespace Rss.View
 			this.dragDropProvider.SetAllowMoveChannel(this.treeView, true);
 			this.dragDropProvider.SetAllowDropChannelUrl(this.treeView, true);
 			this.treeSplitter.Dock = DockStyle.Left;
+			this.treeSplitter.SplitterMoved += new SplitterEventHandler(this.OnSplitterMoved);
 			// 
 			// listView
 			// 
@@ -107,11 +108,13 @@ namespace Rss.View
 			this.listView.SelectedIndexChanged += new EventHandler(this.OnHeadlineSelect);
 			this.listView.DoubleClick += new EventHandler(this.OnHeadlineDoubleClick);
 			this.listSplitter.Dock = DockStyle.Top;
+			this.listSplitter.SplitterMoved += new SplitterEventHandler(this.OnSplitterMoved);
 			// 
 			// preview
 			// 
 			this.addressBar.Dock = DockStyle.Top;
 			this.addressBar.Name = "addressBar";
+			this.addressBar.splitter.SplitterMoved += new SplitterEventHandler(this.OnSplitterMoved);
 			this.attributeView.Dock = DockStyle.Bottom;
 			this.attributeView.Height = 60;
 			this.attributeView.Name = "attributeView";
@@ -162,18 +165,6 @@ namespace Rss.View
 		}
 
 		#region Properties
-
-		public override Preferences Prefs
-		{
-			get { return base.Prefs; }
-			set { base.Prefs = value; }
-		}
-
-		public override Subscriptions Subs
-		{
-			get { return base.Subs; }
-			set { base.Subs = value; }
-		}
 
 		public RssService SelectedService
 		{
@@ -285,6 +276,14 @@ namespace Rss.View
 			UpdateForm();
 		}
 
+		/// <summary>Keeps the layout in the preferences, which NewsDesk saves.</summary>
+		private void OnSplitterMoved(object sender, SplitterEventArgs e)
+		{
+			Prefs.General.Split1Proportion = (float)treeView.Width / Width;
+			Prefs.General.Split2Proportion = (float)listView.Height / Height;
+			Prefs.General.AddressBarSplitPosition = addressBar.SplitPosition;
+		}
+
 		#endregion
 
 		#region Tree and list
@@ -343,11 +342,12 @@ namespace Rss.View
 
 			TreeNode selected = FindNode(channel) ?? FindNode(service);
 			treeView.SelectedNode = selected;
-			filling = false;
 			selectedService = service;
 			selectedChannel = selected == null || selected.Tag is RssService ? null : channel;
 			FillHeadlines();
+			filling = true;
 			SelectedHeadline = ListHolds(headline) ? headline : null;
+			filling = false;
 		}
 
 		private bool ListHolds(RssItem item)
@@ -769,7 +769,7 @@ namespace Rss.View
 
 		private bool EditChannel(RssChannel channel, string caption)
 		{
-			TextBox title = new TextBox(), rssLink = new TextBox(), link = new TextBox(), description = new TextBox(), error = new TextBox();
+			TextBox title = new TextBox(), rssLink = new TextBox(), link = new TextBox(), description = new TextBox();
 			ComboBox interval = new ComboBox();
 			interval.DropDownStyle = ComboBoxStyle.DropDownList;
 			foreach (RssChannel.PublishInterval p in Enum.GetValues(typeof(RssChannel.PublishInterval)))
@@ -779,10 +779,8 @@ namespace Rss.View
 			rssLink.Text = channel.RssLink;
 			link.Text = channel.Link;
 			description.Text = channel.Description;
-			error.Text = channel.LastError;
-			error.ReadOnly = true;
-			FieldsDialog dlg = new FieldsDialog(caption, new string[] { "Title:", "Feed URL:", "Web link:", "Description:", "Update:", "Last error:" },
-				new Control[] { title, rssLink, link, description, interval, error });
+			FieldsDialog dlg = new FieldsDialog(caption, new string[] { "Title:", "Feed URL:", "Web link:", "Description:", "Update:" },
+				new Control[] { title, rssLink, link, description, interval });
 			dlg.Check = delegate
 			{
 				return dlg.Require(title, title.Text.Trim() != string.Empty, "Enter a title")
@@ -815,7 +813,6 @@ namespace Rss.View
 			UpdateForm();
 		}
 
-		/// <summary>Imported categories are merged: one with a known title takes the channels it lacks.</summary>
 		private void Import()
 		{
 			OpenFileDialog dlg = new OpenFileDialog();
@@ -833,25 +830,7 @@ namespace Rss.View
 		private void OnImportDone(object sender, EventArgs e)
 		{
 			foreach (RssService imported in importWorker.Categories)
-			{
-				RssService existing = null;
-				foreach (RssService s in Subs.Services)
-					if (s.Title == imported.Title)
-						existing = s;
-				if (existing == null)
-				{
-					Subs.Services.Add(imported);
-					continue;
-				}
-				foreach (RssChannel c in imported.Channels)
-				{
-					bool known = false;
-					foreach (RssChannel k in existing.Channels)
-						known |= k.RssLink == c.RssLink;
-					if (!known)
-						existing.Channels.Add(c);
-				}
-			}
+				Subs.Services.Add(imported);
 			importWorker = null;
 			Status(null);
 			UpdateForm();
@@ -900,6 +879,7 @@ namespace Rss.View
 				body.Rtf = rtf;
 			else
 				body.Text = rtf;
+			body.AppendText("\n" + item.Link);
 			FieldsDialog dlg = new FieldsDialog("Send Headline", new string[] { "To:", "Subject:", "Message:" }, new Control[] { to, subject, body });
 			dlg.Check = delegate
 			{

@@ -1627,6 +1627,7 @@ namespace NewsDesk
 			NewsIsFreeAccount.FromFile(Path.Combine(UserSettingsPath, "NewsIsFree.xml"));
 			TipFactory.LoadFromFile(Path.Combine(StartupPath, "Tips.xml"));
 
+			this.statusBar.Visible = this.preferences.IsStatusVisible;
 			this.newsPage.Prefs = this.preferences;
 			this.newsPage.Subs = this.subscriptions;
 			this.newsPage.ConfigureStatusBar(this.statusBar);

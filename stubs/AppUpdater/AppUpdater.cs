@@ -108,6 +108,7 @@ namespace AppUpdater
 				OnUpdateComplete(this, e);
 		}
 
+		/// <summary>Starts the program again and ends this copy.</summary>
 		public void RestartApp()
 		{
 			string exe = Application.ExecutablePath;
@@ -115,6 +116,7 @@ namespace AppUpdater
 				Process.Start("mono", "\"" + exe + "\"");
 			else
 				Process.Start(exe);
+			Environment.Exit(0);
 		}
 	}
 

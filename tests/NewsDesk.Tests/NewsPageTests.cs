@@ -137,9 +137,15 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
-		public void CategoryMarkReadAndUnread()
+		public void MarkReadAndUnread()
 		{
 			RefreshAll();
+			page.SelectedChannel = one;
+			List.Items[0].Selected = true;            // read by selecting it
+			Assert.Equal(3, page.UnreadCount);
+			Run(page, "CmdHeadlineMarkUnread");
+			Assert.Equal(4, page.UnreadCount);
+			Assert.True(page.SelectedHeadline.Unread);
 			page.SelectedService = news;
 			Run(page, "CmdCategoryMarkRead");
 			Assert.Equal(1, page.UnreadCount);
@@ -159,11 +165,11 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
-		public void ImportMergesIntoExistingCategory()
+		public void ImportAddsCategoriesAsTheyCome()
 		{
 			string opml = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".opml");
-			File.WriteAllText(opml, "<opml><body><outline text='News'><outline text='Again' xmlUrl='" + server.Url("/one.xml")
-				+ "'/><outline text='Fresh' xmlUrl='http://fresh.example/rss'/></outline><outline text='Other'/></body></opml>");
+			File.WriteAllText(opml, "<opml><body><outline text='News'><outline text='Fresh' xmlUrl='http://fresh.example/rss'/></outline>"
+				+ "<outline text='Other'/></body></opml>");
 			Dialogs.When(d =>
 			{
 				ComboBox name = Dialogs.All<ComboBox>(d).Find(c => c.DropDownStyle == ComboBoxStyle.DropDown);
@@ -172,9 +178,9 @@ namespace NewsDesk.Tests
 			});
 			Run(page, "CmdImport");
 			Ui.PumpUntil(() => !page.IsBusy);
-			Assert.Equal(new[] { "One", "Two", "Fresh" }, news.Channels.Cast<RssChannel>().Select(c => c.Title));
-			Assert.Equal(3, subs.Services.Count);
-			Assert.Equal("Other", subs.Services[2].Title);
+			Assert.Equal(new[] { "News", "More", "News", "Other" }, subs.Services.Cast<RssService>().Select(c => c.Title));
+			Assert.Equal("Fresh", ((RssService)subs.Services[2]).Channels[0].Title);
+			Assert.Equal(4, Tree.Nodes.Count);
 		}
 
 		[Fact]
@@ -198,6 +204,7 @@ namespace NewsDesk.Tests
 				Assert.Contains("RCPT TO:<friend@mail.example>", lines);
 				Assert.Contains("Subject: First story", lines);
 				Assert.Contains(lines, l => l.Contains("about First story"));
+				Assert.Contains("http://x.example/First-story", lines);
 			}
 		}
 
