@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Windows.Forms;
 using Rss.Model;
 using Rss.View;
@@ -7,10 +5,8 @@ using Xunit;
 
 namespace NewsDesk.Tests
 {
-	public class DialogTests : IDisposable
+	public class DialogTests
 	{
-		public void Dispose() { NewsIsFree.Account = new NewsIsFreeAccount(); }
-
 		[Fact]
 		public void OptionsReachPreferencesAndBadSenderKeepsDialogOpen()
 		{
@@ -39,40 +35,6 @@ namespace NewsDesk.Tests
 			Assert.True(prefs.WebSubscribe.AcceptWebSubscriptions && prefs.WebSubscribe.EmulateAmphetaDesk);
 			Assert.Equal("smtp.mail.example", prefs.Email.SmtpServer);
 			Assert.Equal("me@mail.example", prefs.Email.SenderAddress);
-		}
-
-		[Fact]
-		public void CreateAccountActivatesItAndDuplicateDoesNot()
-		{
-			ProgramFiles.Install();
-			NewsIsFreeServer.Server nif = new NewsIsFreeServer.Server(18471, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "newsisfree-data.xml"));
-			try
-			{
-				foreach (string id in new[] { "fresh", "fresh" })
-					using (NifCreateAccountDialog dlg = new NifCreateAccountDialog())
-					{
-						dlg.Show();
-						Ui.Find<TextBox>(dlg, "Userid").Text = id;
-						Ui.Find<TextBox>(dlg, "Email").Text = "fresh@mail.example";
-						Ui.Find<Button>(dlg, "okButton").PerformClick();
-						if (NewsIsFree.Account.Active)
-						{
-							Assert.Equal(DialogResult.OK, dlg.DialogResult);
-							Assert.Equal("fresh", NewsIsFree.Account.Id);
-							NewsIsFree.Account = new NewsIsFreeAccount();
-						}
-						else
-						{
-							Assert.Equal(DialogResult.None, dlg.DialogResult);
-							Assert.Contains("taken", Ui.Find<Label>(dlg, "Message").Text);
-						}
-					}
-				Assert.False(NewsIsFree.Account.Active);
-			}
-			finally
-			{
-				nif.Stop();
-			}
 		}
 
 		[Fact]

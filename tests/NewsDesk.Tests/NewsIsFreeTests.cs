@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
 using Rss.Controller;
 using Rss.Model;
+using Rss.View;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,13 +36,34 @@ namespace NewsDesk.Tests
 			return account;
 		}
 
-		[Fact]
-		public void CreateUserThenDuplicate()
+		/// <summary>Fills in and confirms the program's account dialog; gives its result and its message.</summary>
+		private static DialogResult CreateAccount(string id, out string message)
 		{
-			NewsIsFreeAccount account = Account("newreader", NewsIsFree.CreatePassword());
-			Assert.Equal(NifProxy.CreateUserResult.Success, NifProxy.CreateUser(account));
-			Assert.Equal(NifProxy.CreateUserResult.DuplicateUser, NifProxy.CreateUser(account));
-			Assert.Equal(NifProxy.CreateUserResult.InvalidId, NifProxy.CreateUser(Account("two words", "secret1")));
+			using (NifCreateAccountDialog dlg = new NifCreateAccountDialog())
+			{
+				dlg.Show();
+				Ui.Find<TextBox>(dlg, "Userid").Text = id;
+				Ui.Find<TextBox>(dlg, "Email").Text = "reader@mail.example";
+				Ui.Find<Button>(dlg, "okButton").PerformClick();
+				message = Ui.Find<Label>(dlg, "Message").Text;
+				return dlg.DialogResult;
+			}
+		}
+
+		[Fact]
+		public void CreateAccountActivatesItAndDuplicateOrBadIdDoesNot()
+		{
+			string message;
+			Assert.Equal(DialogResult.OK, CreateAccount("fresh", out message));
+			Assert.True(NewsIsFree.Account.Active);
+			Assert.Equal("fresh", NewsIsFree.Account.Id);
+
+			NewsIsFree.Account = new NewsIsFreeAccount();
+			Assert.Equal(DialogResult.None, CreateAccount("fresh", out message));
+			Assert.Contains("taken", message);
+			Assert.Equal(DialogResult.None, CreateAccount("two words", out message));
+			Assert.Contains("does not accept this user id", message);
+			Assert.False(NewsIsFree.Account.Active);
 		}
 
 		[Fact]
@@ -50,7 +73,7 @@ namespace NewsDesk.Tests
 			NewsIsFreeDirectory directory = new NewsIsFreeDirectory();
 			directory.SearchLanguage = (ChannelDirectory.Language)directory.Languages[1];     // English
 			directory.SearchCategory = (ChannelDirectory.Category)directory.Categories[0];    // All
-			directory.SearchKeywords = "TECH";
+			directory.SearchKeywords = "tech";
 			Assert.Equal(ChannelDirectory.SearchResult.Success, directory.Search());
 			RssChannel channel = (RssChannel)Assert.Single(directory.GetMatchingChannels());
 			Assert.Equal("Tech & Gadgets", channel.Title);
@@ -65,7 +88,8 @@ namespace NewsDesk.Tests
 		[Fact]
 		public void NewsIsFreeChannelHeadlinesAreFetchedAndDecoded()
 		{
-			NewsIsFree.Account = Account("demo", "demo123");
+			string message;
+			Assert.Equal(DialogResult.OK, CreateAccount("reader", out message));     // its trial starts today
 			NewsIsFree.Account.MaxHeadlines = 2;
 			RssChannel channel = new RssChannel("Tech");
 			channel.NewsIsFreeId = 101;

@@ -165,6 +165,23 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
+		public void ChannelActionsHandAddressesToTheBrowser()
+		{
+			// the desktop browser is the stand-in on PATH, as in a user's run
+			string log = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".log");
+			Environment.SetEnvironmentVariable("NEWSDESK_BROWSER_LOG", log);
+			Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/browser"))
+				+ Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			prefs.General.UseInternalWebBrowser = false;
+			page.SelectedChannel = one;
+			Run(page, "CmdChannelBrowse");
+			Ui.PumpUntil(() => File.Exists(log));
+			Run(page, "CmdChannelValidate");
+			Ui.PumpUntil(() => File.ReadAllLines(log).Length == 2);
+			Assert.Equal(new[] { "http://one.example/", "http://feedvalidator.org/check.cgi?url=" + Uri.EscapeDataString(one.RssLink) }, File.ReadAllLines(log));
+		}
+
+		[Fact]
 		public void ImportAddsCategoriesAsTheyCome()
 		{
 			string opml = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".opml");

@@ -124,7 +124,58 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
-		public void CheckForUpdatesTellsNewerFromSameVersion()
+		public void StatusBarTurnedOffIsSavedAndHiddenOnNextStart()
+		{
+			SavePreferences(p => { });
+			using (Form main = new Desk(settings))
+			{
+				main.Show();
+				Field<MenuItem>(main, "menuToggleStatus").PerformClick();
+				Assert.False(Ui.Find<Rss.View.StatusBar>(main, "statusBar").Visible);
+				main.Close();
+			}
+			Assert.False(Preferences.FromFile(Path.Combine(settings, "Preferences.xml")).IsStatusVisible);
+			using (Form main = new Desk(settings))
+			{
+				main.Show();
+				Assert.False(Ui.Find<Rss.View.StatusBar>(main, "statusBar").Visible);
+				main.Close();
+			}
+		}
+
+		[Fact]
+		public void NewsMenuListsFilteredUnreadHeadlinesAndMarksAllRead()
+		{
+			SavePreferences(p => { p.NewsMenu.FilterAgeGroup = RssEntity.AgeGroup.All; p.NewsMenu.FilterKeywords = "cup"; p.NewsMenu.ShowHeadlineAge = false; });
+			RssChannel scores = new RssChannel("Scores", "http://127.0.0.1:9/none.xml", "", "");
+			scores.Items.Add(new RssItem("Cup final", "http://s.example/1", ""));
+			scores.Items.Add(new RssItem("League table", "http://s.example/2", ""));
+			RssItem seen = new RssItem("Cup draw", "http://s.example/3", "");
+			seen.Unread = false;
+			scores.Items.Add(seen);
+			Subscriptions subs = new Subscriptions();
+			subs.Services.Add(new RssService("Sport"));
+			((RssService)subs.Services[0]).Channels.Add(scores);
+			Subscriptions.ToFile(Path.Combine(settings, "Subscriptions.xml"), subs);
+			using (Form main = new Desk(settings))
+			{
+				main.Show();
+				ContextMenu newsMenu = Field<ContextMenu>(main, "newsMenu");
+				MethodInfo popup = typeof(ContextMenu).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance);
+				popup.Invoke(newsMenu, new object[] { EventArgs.Empty });
+				MenuItem channel = newsMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Scores");
+				Assert.Equal(new[] { "Cup final", "-", "Mark all read" }, channel.MenuItems.Cast<MenuItem>().Select(m => m.Text));
+
+				newsMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Mark all read").PerformClick();
+				popup.Invoke(newsMenu, new object[] { EventArgs.Empty });
+				Assert.DoesNotContain(newsMenu.MenuItems.Cast<MenuItem>(), m => m.Text == "Scores");
+				Assert.Equal(0, Field<NewsPage>(main, "newsPage").UnreadCount);
+				main.Close();
+			}
+		}
+
+		[Fact]
+		public void CheckForUpdatesShowsTipOrInstallsUpdate()
 		{
 			SavePreferences(p => { });
 			using (FeedServer updates = new FeedServer(18472))
@@ -132,17 +183,34 @@ namespace NewsDesk.Tests
 			{
 				main.Show();
 				MenuItem check = Field<MenuItem>(main, "menuHelpCheckUpdates");
+				string seen = null, tip = null;
+				Func<Form, bool> answer = d =>
+				{
+					if (d is global::NewsDesk.UpdateDetectedDialog)
+						return !Dialogs.Click(d, "Install");
+					if (d is global::NewsDesk.UpdateProgressForm)
+						return false;
+					seen = d.GetType().Name;
+					tip = d is TipDialog ? ((TipDialog)d).TipText : null;
+					d.Close();                                  // Later: no restart
+					return true;
+				};
 				Version running = new Version(Application.ProductVersion);
-				updates.Pages["/manifest.txt"] = new FeedServer.Page { Body = "version=" + running + "\nreleasenotes=http://notes.example/\n" };
-				Form seen = null;
-				Dialogs.When(d => { seen = d; d.Close(); return true; });
+				updates.Pages["/manifest.txt"] = new FeedServer.Page { Body = "version=" + running + "\n" };
+				Dialogs.When(answer);
 				check.PerformClick();
-				Assert.IsType<TipDialog>(seen);
+				Assert.Equal("You have the latest version of NewsDesk. There is no update to install.", tip);
 
-				updates.Pages["/manifest.txt"].Body = "version=" + new Version(running.Major + 1, 0) + "\nreleasenotes=http://notes.example/\n";
-				Dialogs.When(d => { seen = d; return Dialogs.Click(d, "Later"); });
+				updates.Pages["/manifest.txt"].Body = "version=" + new Version(running.Major + 1, 0) + "\nfile=" + updates.Url("/ReleaseNotes.txt") + "\n";
+				updates.Pages["/ReleaseNotes.txt"] = new FeedServer.Page { Body = "what is new" };
+				Dialogs.When(answer);
 				check.PerformClick();
-				Assert.Equal("UpdateDetectedDialog", seen.GetType().Name);
+				Assert.Equal("UpdateCompletedDialog", seen);
+
+				updates.Pages.Remove("/ReleaseNotes.txt");
+				Dialogs.When(answer);
+				check.PerformClick();
+				Assert.StartsWith("NewsDesk could not download or install the update.", tip);
 				main.Close();
 			}
 		}

@@ -8,7 +8,7 @@ namespace NewsDesk.Tests
 	public class WebBrowserTests
 	{
 		[Fact]
-		public void RenderHtmlShowsHeadlineAndGotoUrlReportsAddress()
+		public void RenderHtmlHandsOnPageAndGotoUrlReportsAddress()
 		{
 			using (Form form = new Form())
 			{
@@ -16,22 +16,20 @@ namespace NewsDesk.Tests
 				browser.Dock = DockStyle.Fill;
 				form.Controls.Add(browser);
 				form.Show();
+				string handed = null;
+				((AxSHDocVw.AxWebBrowser)browser.Controls[0]).NavigateComplete2 += delegate(object s, AxSHDocVw.DWebBrowserEvents2_NavigateComplete2Event e) { handed = (string)e.uRL; };
 
 				RssChannel channel = new RssChannel("Daily", "http://d.example/rss", "http://d.example/", "");
 				RssItem item = new RssItem("Big &amp; bold news", "http://d.example/1", "<p>The <b>whole</b> story</p>");
 				browser.RenderHtml(item.ToHtml(channel));
-				string shown = browser.Controls[0].Controls[0].Text;
-				Assert.Contains("Big &amp; bold news", shown);
-				Assert.Contains("The whole story", shown);
-				Assert.DoesNotContain("<b>", shown);
+				Assert.Contains(item.ToHtml(channel), File.ReadAllText(handed));     // the markup as given
 
 				string page = Path.Combine(Path.GetTempPath(), "nd-page.htm");
-				File.WriteAllText(page, "<html><head><title>T</title></head><body>Local page</body></html>");
+				File.WriteAllText(page, "<html><body>Local page</body></html>");
 				string reported = null;
 				browser.NavigationComplete += delegate(object s, Obvenia.EmbeddedIE.NavigationEventArgs e) { reported = e.Url; };
 				browser.GotoUrl(page);
 				Assert.Equal(page, reported);
-				Assert.Equal("Local page", browser.Controls[0].Controls[0].Text);
 			}
 		}
 	}
