@@ -54,7 +54,6 @@ namespace Rss.Model {
 				return 0; // preferred news must begin with NewsIsFree site URL
 			}
 			string idString =  url.Remove(0, _sourceUrl.Length);
-			// A value too large for an int throws OverflowException, which is not caught here.
 			idString = idString.TrimEnd('/');
 			int id;
 			try {
@@ -62,6 +61,8 @@ namespace Rss.Model {
 			} catch (ArgumentNullException) { 
 				id = 0;
 			} catch (FormatException) { 
+				id = 0; 
+			} catch (OverflowException) { 
 				id = 0; 
 			}
 			return id;

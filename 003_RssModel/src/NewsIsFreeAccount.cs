@@ -103,9 +103,13 @@ namespace Rss.Model {
 			} finally {
 				if(writer != null) writer.Close();
 			}
-			// Send failures return false, but an error from GetResponse is not caught, so it
-			// reaches the caller.
-			HttpWebResponse response = (HttpWebResponse) request.GetResponse();
+			// Send and response failures both return false.
+			HttpWebResponse response;
+			try {
+				response = (HttpWebResponse) request.GetResponse();
+			} catch(WebException) {
+				return false;
+			}
 			CookieCollection returnedCookies = response.Cookies;
 			// read & Dispose of response 
 			using (StreamReader reader = new StreamReader(response.GetResponseStream())) {
@@ -126,14 +130,17 @@ namespace Rss.Model {
 				NewsIsFree.Account = new NewsIsFreeAccount();
 				return;
 			}
+			TextReader tr = null;
 			try {
 				XmlSerializer s = new XmlSerializer(typeof(NewsIsFreeAccount));
-				// If Deserialize throws, tr is not closed on that path.
-				TextReader tr = new StreamReader(file);
+				tr = new StreamReader(file);
 				NewsIsFree.Account = (NewsIsFreeAccount)s.Deserialize(tr);
-				tr.Close();
 			} catch(XmlException) { 
 				NewsIsFree.Account = new NewsIsFreeAccount();
+			} catch(InvalidOperationException) { // the serializer wraps errors in the XML
+				NewsIsFree.Account = new NewsIsFreeAccount();
+			} finally {
+				if(tr != null) tr.Close();
 			}
 		}
 

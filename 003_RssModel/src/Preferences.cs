@@ -57,6 +57,8 @@ namespace Rss.Model {
 				p = (Preferences)serializer.Deserialize(textReader);
 			} catch(XmlException) {
 				p = new Preferences();
+			} catch(System.InvalidOperationException) { // the serializer wraps errors in the XML
+				p = new Preferences();
 			}
 			finally {
 				if(textReader != null) textReader.Close();

@@ -273,7 +273,7 @@ namespace Rss.Model
 		{
 			StringBuilder html = new StringBuilder();
 			html.AppendFormat(@"<hr><p class='title'>{0}</p>", System.Net.WebUtility.HtmlEncode(this.Title));
-			html.AppendFormat("<p class='byline'>{0}</p><br>", this.Description);
+			html.AppendFormat("<p class='byline'>{0}</p><br>", System.Net.WebUtility.HtmlEncode(this.Description));
 			return html.ToString();
 		}
 
@@ -404,7 +404,7 @@ namespace Rss.Model
 					result = PublishInterval.Weekly;				
 					break;
 				case "monthly":
-					result = PublishInterval.Weekly;				
+					result = PublishInterval.Monthly;				
 					break;
 				case "yearly":
 					result = PublishInterval.Monthly;				

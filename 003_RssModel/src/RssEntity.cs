@@ -334,7 +334,7 @@ namespace Rss.Model
 					allowedMaxLength -= 3;
 				}
 
-				age.Insert(0, Title.Substring(0, Math.Min(Title.Length, allowedMaxLength)));
+				age.Insert(0, Title.Substring(0, Math.Max(0, Math.Min(Title.Length, allowedMaxLength))));
 				return age.ToString();
 			}
 

@@ -123,7 +123,7 @@ namespace Rss.Model
 		static private string RssStandard100 = "http://my.netscape.com/publish/formats/schema-1.0.dtd";
 		static private string RssStandard200 = "";
 		static string[] RssStandardNames = new string[] 
-		  { "RSS 0.9", "RSS 0.91", "RSS 0.92", "RSS 1.0", "RSS 2.0" };
+		  { "RSS 0.9", "RSS 0.91", "RSS 0.92", "RSS 1.0", "RSS 2.0", "Unrecognized" };
 
 		public static RssStandard ParseChannelFormat(string xmlNamespace, bool strict)
 		{

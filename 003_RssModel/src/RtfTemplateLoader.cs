@@ -77,8 +77,8 @@ namespace Rss.Model
 					
 			try
 			{
-				StreamReader sr = new StreamReader(rtfPath);
-				rtfContent = sr.ReadToEnd();
+				using (StreamReader sr = new StreamReader(rtfPath))
+					rtfContent = sr.ReadToEnd();
 			}
 			catch (FileNotFoundException)
 			{

@@ -91,6 +91,11 @@ namespace Rss.Model
 				subscriptions = new Subscriptions();
 				subscriptions.AddBasicChannels();
 			}
+			catch (InvalidOperationException)	// the serializer wraps errors in the XML
+			{
+				subscriptions = new Subscriptions();
+				subscriptions.AddBasicChannels();
+			}
 			finally
 			{
 				if (reader != null)

@@ -13,14 +13,13 @@ namespace Rss.Model
 
 		public static DateTime ToDateTime(int timeT)
 		{
-			return unixOrigin + new TimeSpan((long)timeT * 10000000) + 
-				TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+			return TimeZone.CurrentTimeZone.ToLocalTime(unixOrigin + new TimeSpan((long)timeT * 10000000));
 		}
 
 		public static int FromDateTime(DateTime time)
 		{
 			DateTime clone = new DateTime(time.Ticks);
-			clone = clone - TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+			clone = clone - TimeZone.CurrentTimeZone.GetUtcOffset(clone);
 			long elapsedTime = (clone.Ticks - unixOrigin.Ticks);
 			return (int)(elapsedTime / 10000000);
 		}

@@ -17,7 +17,7 @@ namespace NewsDesk.Tests
 		public void Dispose() { server.Dispose(); }
 
 		const string Rss20 = @"<?xml version='1.0'?><rss version='2.0'><channel><title>Two</title><link>http://two.example/</link>
-<description>d</description><ttl>15</ttl>
+<description>d &lt;script&gt;</description><ttl>15</ttl>
 <item><title>First &amp; best</title><link>http://two.example/1</link><description>one</description><pubDate>Tue, 01 Dec 2026 10:00:00 GMT</pubDate></item>
 <item><title>Second</title><guid isPermaLink='false'>tag:2</guid><comments>http://two.example/c2</comments></item>
 </channel></rss>";
@@ -65,6 +65,7 @@ namespace NewsDesk.Tests
 			Assert.Equal("Two", two.Title);
 			Assert.Equal(RssUtil.RssStandard.RSS_200, two.Format);
 			Assert.Equal(RssChannel.PublishInterval.Every15Min, two.UpdateInterval);
+			Assert.Contains("d &lt;script&gt;", two.ToHtml());                 // feed text is shown, not run
 			Assert.Equal(2, two.Items.Count);
 			RssItem first = (RssItem)two.Items[0], second = (RssItem)two.Items[1];
 			Assert.Equal("First & best", first.Title);
@@ -231,11 +232,24 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
-		public void DecodeReplacesHtmlEntities()
+		public void RssUtilDecodesEntitiesAndNamesEveryFormat()
 		{
 			Assert.Equal("caf\u00e9 \u2019 & x", RssUtil.Decode("caf&eacute; &rsquo; &amp; x"));
 			Assert.Equal("\u00a0bold", RssUtil.Decode("&nbsp;<b>bold</b>", true));
 			Assert.Equal("broken <b>", RssUtil.Decode("broken <b>"));
+			Assert.Equal("Unrecognized", RssUtil.ToRssStandardName(RssUtil.RssStandard.Unrecognized));
+		}
+
+		[Fact]
+		public void UnixTimeTakesTheOffsetOfThatDate()
+		{
+			// the README's test command runs in a zone with daylight saving time
+			foreach (int time in new[] { 1782900000, 1796119200 })       // 1 July and 1 December 2026, 10:00 UTC
+			{
+				DateTime local = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(time).ToLocalTime();
+				Assert.Equal(local, UnixTime.ToDateTime(time));
+				Assert.Equal(time, UnixTime.FromDateTime(local));
+			}
 		}
 	}
 }

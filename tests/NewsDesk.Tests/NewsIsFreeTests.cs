@@ -100,7 +100,7 @@ namespace NewsDesk.Tests
 			Assert.Equal(2, channel.Items.Count);
 			Assert.Equal("Caf\u00e9 chips arrive", channel.Items[0].Title);
 			Assert.Equal("New <b>chips</b> for caf\u00e9s", channel.Items[0].Description);
-			Assert.Equal(new DateTime(2026, 12, 1, 10, 0, 0), channel.Items[0].HttpLastModified);
+			Assert.Equal(new DateTime(2026, 12, 1, 10, 0, 0, DateTimeKind.Utc).ToLocalTime(), channel.Items[0].HttpLastModified);
 		}
 
 		[Fact]

@@ -67,6 +67,20 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
+		public void BrokenSettingsFilesStartWithDefaults()
+		{
+			foreach (string name in new[] { "Preferences.xml", "Subscriptions.xml", "NewsIsFree.xml" })
+				File.WriteAllText(Path.Combine(settings, name), "<broken");
+			Dialogs.When(d => Dialogs.Click(d, "Start Using NewsDesk"));
+			using (Form main = new Desk(settings))
+			{
+				main.Show();
+				Assert.NotEmpty(Ui.Find<TreeView>(main, "treeView").Nodes);      // the default channels
+				main.Close();
+			}
+		}
+
+		[Fact]
 		public void MigrateSettingsTakesNewestOlderVersionAndKeepsCurrent()
 		{
 			foreach (string version in new[] { "1.0.0", "1.5.0" })
