@@ -46,25 +46,19 @@ namespace Rss.Controller
 
 		private void WriteFile(string path, string format)
 		{
+			// A failure ends the operation with Failed.
 			try 
 			{
 				stream = new FileStream(path,FileMode.Create,FileAccess.Write, FileShare.None);		
-				try 
+				if (format.Equals("OPML"))
 				{
-					if (format.Equals("OPML"))
-					{
-						WriteOpmlChannels();
-					}
-					else if (format.Equals("OCS"))
-					{
-						WriteOcsChannels();
-					}
+					WriteOpmlChannels();
 				}
-				catch (XmlException)
-				{ } 
+				else if (format.Equals("OCS"))
+				{
+					WriteOcsChannels();
+				}
 			}
-			catch (IOException)
-			{ }
 			finally 
 			{
 				if (stream != null)

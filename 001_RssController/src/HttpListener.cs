@@ -45,6 +45,8 @@ namespace Rss.Controller {
 				ns.Close();
 				s.Shutdown(SocketShutdown.Send);
 			}
+			else
+				url = null; // a request answered with an error is not acted on
 
 			return url; // return what we found
 		}
@@ -89,8 +91,10 @@ namespace Rss.Controller {
 			}
 
 			protocol = tokens [2];
-			if (!protocol.StartsWith ("HTTP/"))
+			if (!protocol.StartsWith ("HTTP/")) {
 				WriteError (400, "Bad protocol: " + protocol);
+				return false;
+			}
 
 			return true;
 		}
@@ -122,11 +126,12 @@ namespace Rss.Controller {
 		}
 
 		void WriteResponse (string filename) {
+			FileStream fs = null;
 			try {
 				FileInfo f = new FileInfo (filename);
 
 				// open the file for reading
-				FileStream fs = new FileStream (filename, FileMode.Open, 
+				fs = new FileStream (filename, FileMode.Open, 
 					FileAccess.Read);
 				long length = f.Length;
 
@@ -149,6 +154,9 @@ namespace Rss.Controller {
 
 			} catch (FileNotFoundException) {
 				WriteFailure ();
+			} finally {
+				if (fs != null)
+					fs.Close ();
 			}
 		}
 
@@ -212,17 +220,16 @@ namespace Rss.Controller {
 			socket.Blocking = true;
 			socket.Listen (-1);
 
+			Socket s = null;
 			try {
-				Socket s = socket.Accept ();
+				s = socket.Accept ();
 				HttpProcessor processor = new HttpProcessor (s);
-				string ret = processor.Process ();
-				
-				s.Close ();
-				
-				return ret;
+				return processor.Process ();
 			}
-			catch (NullReferenceException) { }
+			catch (IOException) { }		// the client went away
 			finally {
+				if (s != null)
+					s.Close ();
 				socket.Close ();
 			}
 			return null;

@@ -55,7 +55,12 @@ namespace Rss.Controller
 			int index = request.IndexOf("url=");
 			if (index != -1)
 			{
-				return request.Substring(index+4);
+				// a further parameter ends the address, unless the address has a query of its own
+				string url = request.Substring(index+4);
+				int end = url.IndexOf('&');
+				if (end != -1 && url.IndexOf('?') == -1)
+					url = url.Substring(0, end);
+				return url;
 			}
 			return null;
 		}

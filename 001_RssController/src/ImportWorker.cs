@@ -43,20 +43,12 @@ namespace Rss.Controller
 
 		private void ParseFile(string path)
 		{
+			// A failure ends the operation with Failed.
 			try 
 			{
 				stream = new FileStream(path,FileMode.Open,FileAccess.Read, FileShare.Read);		
-				try 
-				{
-					ParseChannels();
-				}
-				catch (XmlException)
-				{ }
+				ParseChannels();
 			}
-			catch (IOException) 
-			{ }
-			catch (Exception) 
-			{ }
 			finally 
 			{
 				if (stream != null)

@@ -111,13 +111,17 @@ namespace Rss.Controller
 					// or ETag, so the server should return the full body and not 304. The first
 					// response stream has already been consumed by the failed parse.
 					channel.HttpEtag = "";
+					reader.Close();
+					webResponse.Close();
 
 					webResponse = GetWebResponse(channel);
 					if (webResponse == null)
 						return;
 
-					// The retry does not check for gzip, so it reads the raw response stream.
-					sr = new StreamReader(webResponse.GetResponseStream() );
+					Stream stream = webResponse.GetResponseStream();
+					if (webResponse is HttpWebResponse && ((HttpWebResponse) webResponse).ContentEncoding.Equals("gzip"))
+						stream = new GZipInputStream(stream);
+					sr = new StreamReader(stream);
 
 					reader = new XmlTextReader(sr);
 					reader.XmlResolver = null;
@@ -210,13 +214,16 @@ namespace Rss.Controller
 			}
 			catch (WebException e)
 			{
-				if	(e.Response is HttpWebResponse)
+				using (e.Response)
 				{
-					HttpWebResponse hr = (HttpWebResponse) e.Response;
-					// 304 Not Modified arrives as a WebException. It returns null with no error,
-					// so the channel keeps its existing items.
-					if (hr.StatusCode == HttpStatusCode.NotModified)
-						return null;
+					if	(e.Response is HttpWebResponse)
+					{
+						HttpWebResponse hr = (HttpWebResponse) e.Response;
+						// 304 Not Modified arrives as a WebException. It returns null with no error,
+						// so the channel keeps its existing items.
+						if (hr.StatusCode == HttpStatusCode.NotModified)
+							return null;
+					}
 				}
 				channel.LastError = RssUtil.FormatError(channel, e);
 			}

@@ -266,7 +266,7 @@ namespace Rss.Controller
 						strEx.AppendFormat("Error communicating with NewsIsFree. The error is {0} ({1})",
 							rpcEx.FaultString, rpcEx.FaultCode);
 						channel.LastError = RssUtil.FormatError(channel, strEx.ToString());
-						ret = NifProxy.GetHeadlinesResult.Unknown;
+						ret = rpcEx.FaultCode == NifProxy.InvalidCredentials ? NifProxy.GetHeadlinesResult.InvalidCredentials : NifProxy.GetHeadlinesResult.Unknown;
 						break;
 				}
 			}

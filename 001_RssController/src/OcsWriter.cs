@@ -48,7 +48,7 @@ namespace Rss.Controller
 				writer.WriteAttributeString("about", service.RssLink);
 			writer.WriteElementString("title", dcNS, service.Title);
 			if (service.DcCreator != null && service.DcCreator.Length > 0)
-				writer.WriteElementString("creator", dcNS, creator);
+				writer.WriteElementString("creator", dcNS, service.DcCreator);
 			if (service.Description != null && service.Description.Length > 0)
 				writer.WriteElementString("description", dcNS, service.Description);
 

@@ -110,9 +110,8 @@ namespace Rss.Controller
 						{
 							category.Channels.Add(CreateChannelFromOutline(outline));
 						} // nesting not recommended practice
-						// Moves past a childless outline. An outline at this level that has
-						// children would leave the reader inside it.
-						reader.Read();
+						// Moves past the outline and any children it has.
+						reader.Skip();
 						break;
 					default:
 						reader.Skip();

@@ -27,7 +27,7 @@ namespace Rss.Controller
 			writer.WriteAttributeString("version", "1.0");
 			writer.WriteStartElement("head");
 			writer.WriteElementString("title", title);
-			writer.WriteElementString("dateCreated", DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString());
+			writer.WriteElementString("dateCreated", DateTime.Now.ToUniversalTime().ToString("r"));
 			writer.WriteEndElement(); // head
 			writer.WriteStartElement("body");
 

@@ -853,7 +853,7 @@ namespace Rss.View
 			exportWorker = new ExportWorker(this, services, dlg.FileName, format, Application.ProductName + " channels");
 			exportWorker.Progress += new ExportWorker.ProgressEvent(OnTransferProgress);
 			exportWorker.Completed += new EventHandler(OnExportDone);
-			exportWorker.Failed += new ThreadExceptionEventHandler(OnExportDone);
+			exportWorker.Failed += new ThreadExceptionEventHandler(OnExportFailed);
 			exportWorker.Start();
 		}
 
@@ -861,6 +861,12 @@ namespace Rss.View
 		{
 			exportWorker = null;
 			Status(null);
+		}
+
+		private void OnExportFailed(object sender, ThreadExceptionEventArgs e)
+		{
+			exportWorker = null;
+			Status("Export failed: " + e.Exception.Message);
 		}
 
 		private void OnTransferProgress(RssService service)

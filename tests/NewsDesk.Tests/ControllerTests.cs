@@ -90,6 +90,12 @@ namespace NewsDesk.Tests
 			Refresh(Subs(channel), channel);
 			Assert.Equal("", channel.LastError);
 			Assert.Equal("Only", channel.Items[0].Title);
+
+			// markup in a title fails the strict parse; the lenient retry unpacks the body again
+			RssChannel marked = Serve("/marked.xml", Rss091.Replace("<title>Only</title>", "<title>A <b>bold</b> one</title>"), gzip: true);
+			Refresh(Subs(marked), marked);
+			Assert.Equal("", marked.LastError);
+			Assert.Equal("A bold one", marked.Items[0].Title);
 		}
 
 		[Fact]
@@ -141,7 +147,8 @@ namespace NewsDesk.Tests
 		public void ImportReadsOpmlGroupsAndLooseChannels()
 		{
 			ArrayList categories = Import(TempFile(".opml", @"<opml version='1.0'><head><title>Mine</title></head><body>
-<outline text='Tech'><outline text='A' xmlUrl='http://a.example/rss' htmlUrl='http://a.example/'/><outline title='B' xmlurl='http://b.example/rss'/></outline>
+<outline text='Tech'><outline text='A' xmlUrl='http://a.example/rss' htmlUrl='http://a.example/'/><outline text='Nested'><outline text='N' xmlUrl='http://n.example/rss'/></outline>
+<outline title='B' xmlurl='http://b.example/rss'/></outline>
 <outline text='Loose' xmlUrl='http://c.example/rss'/></body></opml>"));
 			Assert.Equal(2, categories.Count);
 			RssService tech = (RssService)categories[0], loose = (RssService)categories[1];
@@ -197,6 +204,23 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
+		public void ImportOrExportThatCannotBeDoneFails()
+		{
+			string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "none.opml");
+			Assert.IsType<FileNotFoundException>(Failure(new ImportWorker(null, TempFile(".opml"))));
+			Assert.IsType<DirectoryNotFoundException>(Failure(new ExportWorker(null, new ArrayList { new RssService("S") }, missing, "OPML", "t")));
+		}
+
+		private static Exception Failure(Obvenia.Threading.AsyncOperation worker)
+		{
+			Exception failure = null;
+			worker.Failed += delegate(object s, ThreadExceptionEventArgs e) { failure = e.Exception; };
+			worker.Start();
+			worker.WaitUntilDone();
+			return failure;
+		}
+
+		[Fact]
 		public void WebSubscriptionRaisesAutoSubscribeWithParsedChannel()
 		{
 			Serve("/sub.xml", Rss091);
@@ -215,7 +239,7 @@ namespace NewsDesk.Tests
 					using (TcpClient client = new TcpClient("127.0.0.1", port))
 					{
 						NetworkStream ns = client.GetStream();
-						byte[] req = System.Text.Encoding.ASCII.GetBytes("GET /?url=" + server.Url("/sub.xml") + " HTTP/1.0\r\n\r\n");
+						byte[] req = System.Text.Encoding.ASCII.GetBytes("GET /?url=" + server.Url("/sub.xml") + "&encoding=UTF-8 HTTP/1.0\r\n\r\n");
 						ns.Write(req, 0, req.Length);
 						answer = new StreamReader(ns).ReadToEnd();
 					}
