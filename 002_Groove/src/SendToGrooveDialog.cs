@@ -152,6 +152,10 @@ namespace Groove
       {
         components.Dispose();
       }
+      if( disposing && _grooveWebServicesRegKey != null )
+      {
+        _grooveWebServicesRegKey.Close();
+      }
       base.Dispose( disposing );
     }
 
@@ -382,9 +386,11 @@ namespace Groove
 
       if (_accountItems.Count == 0) 
       {
-        // The "None found" sentinel is shown and the chain stops, so the space and discussion
-        // combos keep whatever they last held.
+        // The "None found" sentinel is shown down the chain, and there is nowhere to post.
         ShowFixedSelection(cbAccount, GrooveListItem.Empty);
+        ShowFixedSelection(cbSpace, GrooveListItem.Empty);
+        ShowFixedSelection(cbDiscussion, GrooveListItem.Empty);
+        btnSend.Enabled = false;
       }
       else if (_accountItems.Count == 1) 
       {
@@ -410,6 +416,8 @@ namespace Groove
       if (_spaceItems.Count == 0)
       {
         ShowFixedSelection(cbSpace, GrooveListItem.Empty);
+        ShowFixedSelection(cbDiscussion, GrooveListItem.Empty);
+        btnSend.Enabled = false;
       }
       else if (_spaceItems.Count == 1) 
       {
@@ -525,9 +533,12 @@ namespace Groove
    private void FindLocalGroove() 
    {
       // Reads the client's local web-service settings for the current user; OpenSubKey returns
-      // null when the key is absent, so every later use of the key and the nonce depends on this
-      // having succeeded.
+      // null when the key is absent, and then there is no local Groove to ask.
       _grooveWebServicesRegKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Groove Networks, Inc.\Groove\WebServices");
+      if (_grooveWebServicesRegKey == null)
+      {
+        return;
+      }
       int grooveHTTPPort = (int) _grooveWebServicesRegKey.GetValue("GrooveLocalHTTPPort", (object) 9080);
 
       _grooveHost = "http://localhost:" + grooveHTTPPort.ToString();
@@ -538,6 +549,10 @@ namespace Groove
     private void GetAccounts()
     {
       _accountItems.Clear();
+      if (_grooveHost == null)
+      {
+        return;
+      }
 
       Groove.GrooveAccounts.GrooveAccounts ga = new Groove.GrooveAccounts.GrooveAccounts();
       ga.GrooveHeaderValue = new Groove.GrooveAccounts.GrooveHeader();

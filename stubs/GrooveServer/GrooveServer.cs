@@ -104,7 +104,7 @@ namespace GrooveServer
 			StringBuilder sb = new StringBuilder();
 			switch (action)
 			{
-				case "http://www.groove.net/Groove/1.0/Account#Read":
+				case Base + "Accounts#Read":
 					if (path != "/GWS/Groove/1.0/Accounts/")
 						throw new InvalidOperationException("no accounts service at " + path);
 					foreach (XmlElement a in data.SelectNodes("/groove/account"))

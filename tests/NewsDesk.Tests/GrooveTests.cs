@@ -31,8 +31,7 @@ namespace NewsDesk.Tests
 				Assert.Equal("Alice", Find<ComboBox>(dialog, "cbAccount").Text);
 				ComboBox spaces = Find<ComboBox>(dialog, "cbSpace");
 				Assert.Equal(new object[] { "Files Space", "Team Space" }, new[] { spaces.Items[0].ToString(), spaces.Items[1].ToString() });
-				spaces.SelectedIndex = 1;
-				typeof(SendToGrooveDialog).GetMethod("OnSpaceChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { spaces, EventArgs.Empty });
+				Changed(dialog, "OnSpaceChanged", spaces, 1);
 				Assert.Equal("News Discussion", Find<ComboBox>(dialog, "cbDiscussion").Text);
 				Assert.Equal("Big news", Find<TextBox>(dialog, "tbSubject").Text);
 
@@ -43,16 +42,39 @@ namespace NewsDesk.Tests
 			}
 		}
 
+		private static void Changed(SendToGrooveDialog dialog, string handler, ComboBox combo, int index)
+		{
+			combo.SelectedIndex = index;
+			typeof(SendToGrooveDialog).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { combo, EventArgs.Empty });
+		}
+
 		[Fact]
-		public void SpaceWithoutDiscussionDisablesSend()
+		public void NowhereToPostDisablesSend()
 		{
 			using (SendToGrooveDialog dialog = new SendToGrooveDialog(new RssChannel("c"), new RssItem("t", "", "")))
 			{
 				dialog.Show();
-				ComboBox spaces = Find<ComboBox>(dialog, "cbSpace");
-				Assert.Equal("Files Space", spaces.Text);
+				ComboBox spaces = Find<ComboBox>(dialog, "cbSpace"), discussions = Find<ComboBox>(dialog, "cbDiscussion");
+				Button send = Find<Button>(dialog, "btnSend");
+				Assert.Equal("Files Space", spaces.Text);                // a space without a discussion
+				Assert.False(send.Enabled);
+				Assert.Equal("None found", discussions.Text);
+
+				Changed(dialog, "OnSpaceChanged", spaces, 1);
+				Assert.True(send.Enabled);
+				Changed(dialog, "OnAccountChanged", Find<ComboBox>(dialog, "cbAccount"), 1);    // an account without local spaces
+				Assert.Equal("None found", spaces.Text);
+				Assert.Equal("None found", discussions.Text);
+				Assert.False(send.Enabled);
+			}
+
+			// no Groove on this machine: its registry key is missing
+			Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Groove Networks, Inc.\Groove\WebServices");
+			using (SendToGrooveDialog dialog = new SendToGrooveDialog(new RssChannel("c"), new RssItem("t", "", "")))
+			{
+				dialog.Show();
+				Assert.Equal("None found", Find<ComboBox>(dialog, "cbAccount").Text);
 				Assert.False(Find<Button>(dialog, "btnSend").Enabled);
-				Assert.Equal("None found", Find<ComboBox>(dialog, "cbDiscussion").Text);
 			}
 		}
 	}

@@ -34,7 +34,7 @@ namespace Groove.GrooveAccounts {
         /// action, so they must not be interchanged.
         /// </summary>
         [System.Web.Services.Protocols.SoapHeaderAttribute("GrooveHeaderValue", Direction=System.Web.Services.Protocols.SoapHeaderDirection.InOut)]
-        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.groove.net/Groove/1.0/Account#Read", RequestNamespace="http://webservices.groove.net/Groove/1.0/Accounts/", ResponseNamespace="http://webservices.groove.net/Groove/1.0/Accounts/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
+        [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://webservices.groove.net/Groove/1.0/Accounts#Read", RequestNamespace="http://webservices.groove.net/Groove/1.0/Accounts/", ResponseNamespace="http://webservices.groove.net/Groove/1.0/Accounts/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlArrayItemAttribute(IsNullable=false)]
         public Account[] Read() {
             // With the Wrapped style, results[0] holds the unwrapped return value. The cast fails
