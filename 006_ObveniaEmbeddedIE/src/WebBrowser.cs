@@ -31,6 +31,9 @@ namespace Obvenia.EmbeddedIE
 
 		string templateTitle;
 
+		// Each control writes its pages to a file of its own in the temp folder.
+		readonly string tempPage=Path.Combine(Path.GetTempPath(), "temp" + Guid.NewGuid().ToString("N") + ".htm");
+
         private AxSHDocVw.AxWebBrowser browser;
         private ContextMenu contextMenu1;
 
@@ -100,16 +103,16 @@ namespace Obvenia.EmbeddedIE
 
 		string WriteToFile(string html)
 		{
-			// Every call writes to the same file name in the temp folder, so each RenderHtml
-			// replaces the page shown by the previous one.
-			string path=Path.Combine(Path.GetTempPath(), "temp.htm");
+			// Every call of this control writes to its own file, so each RenderHtml replaces the
+			// page shown by the previous one.
+			string path=tempPage;
 			StreamWriter rc12=new StreamWriter(path);
 
 			rc12.WriteLine("<!DOCTYPE html PUBLIC '-//W3C//DTD XHTML 1.0 Transitional//EN'\r\n" +
 				"\t\t\t\t'http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd'>\r\n" +
 				"\t\t\t\t<html xmlns='http://www.w3.org/1999/xhtml' lang='en'>\r\n" +
 				"\t\t\t\t<head>\r\n" +
-				"\t\t\t\t\t<meta http-equiv='content-type' content='text/html;charset=ISO-8859-1'>");
+				"\t\t\t\t\t<meta http-equiv='content-type' content='text/html;charset=UTF-8'>");
 			// The stylesheet link is relative, so it resolves against the temp folder where this
 			// page is written.
 			rc12.WriteLine("<link href='template.css' rel='stylesheet' type='text/css'>");
@@ -229,9 +232,8 @@ namespace Obvenia.EmbeddedIE
 		protected void OnNavigationComplete(NavigationEventArgs nea)
 		{
 			// Navigations to the temp file written by WriteToFile are not reported, so hosts only
-			// hear about real addresses. The match is a path suffix, so any URL ending in
-			// "Temp\temp.htm" is also suppressed.
-			if(this.NavigationComplete != null && !nea.Url.EndsWith("Temp\\temp.htm")) {
+			// hear about real addresses.
+			if(this.NavigationComplete != null && !nea.Url.EndsWith(Path.GetFileName(tempPage))) {
 				this.NavigationComplete(this, nea);
 			}		
 		}

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Rss.Model;
 using Xunit;
@@ -23,6 +25,10 @@ namespace NewsDesk.Tests
 				RssItem item = new RssItem("Big &amp; bold news", "http://d.example/1", "<p>The <b>whole</b> story</p>");
 				browser.RenderHtml(item.ToHtml(channel));
 				Assert.Contains(item.ToHtml(channel), File.ReadAllText(handed));     // the markup as given
+				browser.RenderHtml("<p>caf\u00e9</p>");
+				byte[] bytes = File.ReadAllBytes(handed);                               // read as its charset says
+				string charset = Regex.Match(Encoding.ASCII.GetString(bytes), "charset=([\\w-]+)").Groups[1].Value;
+				Assert.Contains("caf\u00e9", Encoding.GetEncoding(charset).GetString(bytes));
 
 				string page = Path.Combine(Path.GetTempPath(), "nd-page.htm");
 				File.WriteAllText(page, "<html><body>Local page</body></html>");
