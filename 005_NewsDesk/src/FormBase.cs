@@ -112,7 +112,8 @@ namespace NewsDesk
 			{
 				// Width and height are clamped before the shift, so the shift alone brings the
 				// right and bottom edges on screen. With a 1280-wide area, X=1000 and Width=600,
-				// Right is 1600 and X moves left by 320 to 680.
+				// Right is 1600 and X moves left by 320 to 680. Then the left and top edges are
+				// kept inside the area.
 				rectNormal.Width =
 					Math.Min( rectNormal.Width, rectArea.Width );
 				rectNormal.Height =
@@ -121,6 +122,8 @@ namespace NewsDesk
 					Math.Max( rectNormal.Right - rectArea.Right, 0 );
 				rectNormal.Y -=
 					Math.Max( rectNormal.Bottom - rectArea.Bottom, 0 );
+				rectNormal.X = Math.Max( rectNormal.X, rectArea.X );
+				rectNormal.Y = Math.Max( rectNormal.Y, rectArea.Y );
 			}
 			// Bounds are set before the state, so a window restored as maximised returns to the
 			// saved rectangle when un-maximised.

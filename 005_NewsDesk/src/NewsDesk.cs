@@ -2176,6 +2176,7 @@ namespace NewsDesk
 			{
 				StreamReader sr = new StreamReader(welcomeFile);
 				string welcomeText = sr.ReadToEnd();
+				sr.Close();
 				WelcomeDialog dlg = new WelcomeDialog(welcomeText, preferences.ShowWelcomeAtStartup);
 				dlg.ShowDialog();
 				preferences.ShowWelcomeAtStartup = dlg.ShowOnStartup;

@@ -67,6 +67,21 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
+		public void WindowSavedOffTheScreenOpensOnIt()
+		{
+			SavePreferences(p => { });
+			WindowSettings window = new WindowSettings();
+			window.WindowBounds = new System.Drawing.Rectangle(-3000, -2000, 600, 400);      // a monitor since removed
+			WindowSettings.ToFile(Path.Combine(settings, "NewsDesk.xml"), window);
+			using (Form main = new Desk(settings))
+			{
+				main.Show();
+				Assert.True(SystemInformation.WorkingArea.Contains(main.DesktopBounds));
+				main.Close();
+			}
+		}
+
+		[Fact]
 		public void BrokenSettingsFilesStartWithDefaults()
 		{
 			foreach (string name in new[] { "Preferences.xml", "Subscriptions.xml", "NewsIsFree.xml" })
