@@ -29,6 +29,7 @@ namespace Rss.View
 		private System.Windows.Forms.Label progressLabel;
 		private System.Windows.Forms.Label requiresAccountLabel;
 		private ArrayList importedCategories;
+		private string importedPath;
 		private System.ComponentModel.IContainer components = null;
 
 		/// <summary>Create the Add Channel Wizard wizard page that offers the user a choice of feed sources</summary>
@@ -277,7 +278,15 @@ namespace Rss.View
 			CancelEventArgs cancel = new CancelEventArgs();
 
 			if (sourceFile.Checked)
+			{
 				OnFileValidating (fileText, cancel);
+				// A path typed by hand is read first; Next goes on once it has been read.
+				if (!cancel.Cancel && fileText.Text.Trim() != importedPath)
+				{
+					ImportDirectory (fileText.Text.Trim());
+					return false;
+				}
+			}
 
 			else if (sourceUrl.Checked)
 				OnUrlValidating (urlText, cancel);
@@ -412,6 +421,8 @@ namespace Rss.View
 		private void ImportDirectory (string path)
 		{
 			Cursor.Current = Cursors.AppStarting;
+			errorProvider.SetError (fileText, "");
+			importedPath = path;
 			importWorker = new ImportWorker(this, path);
 			importWorker.Completed += new System.EventHandler(OnImportCompleted);
 			importWorker.Cancelled += new System.EventHandler(OnImportCancelled);
@@ -435,20 +446,28 @@ namespace Rss.View
 
 		private void OnImportCompleted (object sender, EventArgs e)
 		{
-			// An import that yields no categories keeps any list from an earlier import.
-			if (importWorker.Categories.Count > 0)
-				importedCategories = importWorker.Categories;
+			// Only the import of the path last chosen counts.
+			if (sender != importWorker)
+				return;
+			importedCategories = importWorker.Categories;
 
 			CleanupAfterImport();
 		}
 
 		private void OnImportCancelled (object sender, EventArgs e)
 		{
+			if (sender != importWorker)
+				return;
 			CleanupAfterImport();
 		}
 
 		private void OnImportFailed (object sender, System.Threading.ThreadExceptionEventArgs e)
 		{
+			if (sender != importWorker)
+				return;
+			importedCategories = null;
+			importedPath = null;
+			errorProvider.SetError (fileText, e.Exception.Message);
 			CleanupAfterImport();
 		}
 

@@ -261,7 +261,7 @@ namespace Rss.View
 			const int splitterWidth = 7;
 			// try to keep width of URL pane fixed when possible
 			// keep at least the minSize visible
-			int w = this.Width - DockPadding.Left + DockPadding.Right - this.splitter.MinExtra - splitterWidth;
+			int w = this.Width - DockPadding.Left - DockPadding.Right - this.splitter.MinExtra - splitterWidth;
 			if(w <= this.splitter.MinSize)
 			{
 				return;

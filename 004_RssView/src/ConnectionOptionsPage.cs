@@ -350,9 +350,11 @@ namespace Rss.View
 
 			try
 			{
-				int.Parse(textProxyPort.Text);
+				int port = int.Parse(textProxyPort.Text);
+				if(port < 1 || port > 65535)
+					throw new FormatException("Enter a port from 1 to 65535");
 			}
-			catch(FormatException fe)
+			catch(Exception fe) when (fe is FormatException || fe is OverflowException)
 			{
 				e.Cancel = true;
 				textProxyPort.Select(0, textProxyPort.Text.Length);

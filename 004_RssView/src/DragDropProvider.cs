@@ -26,6 +26,10 @@ namespace Rss.View
 		/// Maps each extended TreeView to its HostSettings.
 		/// </summary>
 		protected Hashtable		hosts;
+		/// <summary>
+		/// The settings of the tree last pressed, where a dragged channel comes from.
+		/// </summary>
+		private HostSettings	dragSource;
 
 		internal DragDropProvider()
 		{
@@ -109,6 +113,7 @@ namespace Rss.View
 			HostSettings settings = GetSettings(host);
 
 			settings.DragNode = host.GetNodeAt(mea.X, mea.Y);
+			dragSource = settings;
 
 			// Only nodes that have a parent can be dragged, so root nodes never start a move.
 			if(settings.DragNode != null && settings.DragNode.Parent != null)
@@ -128,7 +133,7 @@ namespace Rss.View
 			if(e.Button == MouseButtons.Left)
 			{
 				// if the node being dragged is a channel
-				if(settings.DragNode != null && settings.DragNode.Tag is RssChannel)
+				if(settings.AllowMoveChannel && settings.DragNode != null && settings.DragNode.Tag is RssChannel)
 				{
 					// The payload is the marker string "RssChannel"; the node itself stays in
 					// HostSettings.DragNode.
@@ -140,15 +145,15 @@ namespace Rss.View
 		private void OnDragEnter(object sender, DragEventArgs e)
 		{
 			TreeView host = sender as TreeView;
-			GetSettings(host);
+			HostSettings settings = GetSettings(host);
 
 			if(e.Data.GetDataPresent(DataFormats.StringFormat))
 			{
 				string dragData = (string) e.Data.GetData(DataFormats.StringFormat);
-				// The marker string and valid request URLs both set Copy here; OnDragOver may then
-				// change the effect for drags that allow moving.
-				if(dragData == "RssChannel" ||
-					HttpListener.IsValidRequestUrl(dragData))
+				// The marker string and valid request URLs both set Copy here, where the tree
+				// allows them; OnDragOver may then change the effect for drags that allow moving.
+				if((dragData == "RssChannel" && settings.AllowMoveChannel) ||
+					(settings.AllowDropChannelUrl && HttpListener.IsValidRequestUrl(dragData)))
 				{
 					e.Effect = DragDropEffects.Copy;
 				}
@@ -192,11 +197,11 @@ namespace Rss.View
 			{
 				string dragSubject = (string) e.Data.GetData(DataFormats.StringFormat);
 
-				if(dragSubject == "RssChannel")
+				if(dragSubject == "RssChannel" && settings.AllowMoveChannel)
 				{
 					DropMoveChannel(host, settings, dragSubject);
 				}
-				else if(dragSubject.StartsWith("http:"))
+				else if(settings.AllowDropChannelUrl && dragSubject.StartsWith("http:"))
 				{
 					DropUrl(host, settings, dragSubject);
 				}
@@ -214,10 +219,12 @@ namespace Rss.View
 
 		private void DropMoveChannel(TreeView host, HostSettings settings, string dragSubject)
 		{
-			if(settings.DropNode == null)
+			if(settings.DropNode == null || dragSource == null)
 			{
 				return;
 			}
+			// The channel may come from another tree.
+			settings.DragNode = dragSource.DragNode;
 			// Dropping onto the channel's own service does nothing.
 			if(settings.DropNode == settings.DragNode.Parent)	// If the source node is already there
 			{

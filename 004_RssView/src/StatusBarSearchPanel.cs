@@ -263,11 +263,14 @@ namespace Rss.View {
 			set {
 				this.keywords = value;
 				// "" shows the placeholder, and null throws here. This raises no Changed itself;
-				// the text write starts the timer only if the box has focus.
+				// the keywords write starts the timer only if the box has focus.
 				if (keywords.Length > 0) {
 					this.searchBox.Text = value;
 				} else {
+					ignoreTextChange = true;
 					this.searchBox.Text = "Search";
+					this.cancelIcon.Visible = false;
+					ignoreTextChange = false;
 				}
 			}
 		}

@@ -189,14 +189,14 @@ namespace Rss.View {
 		}
 
 		public static void ShowTip(Form parent, string id) {
-			TipDialog dialog = new TipDialog(parent, TipFactory.GetTip(id));
 			// Blocks until closed; Close or Escape ends it, because closeButton is the
 			// CancelButton with DialogResult Cancel.
-			dialog.ShowDialog();
+			using (TipDialog dialog = new TipDialog(parent, TipFactory.GetTip(id)))
+				dialog.ShowDialog();
 		}
 		public static void ShowTip(Form parent, Tip tip) {
-			TipDialog dialog = new TipDialog(parent, tip);
-			dialog.ShowDialog();
+			using (TipDialog dialog = new TipDialog(parent, tip))
+				dialog.ShowDialog();
 		}
 
 		private void OnLinkClicked(object sender, LinkClickedEventArgs e) {

@@ -14,11 +14,14 @@ namespace Rss.View
 		/// </summary>
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			StringFormat sf = new StringFormat();
-			sf.Trimming = StringTrimming.EllipsisCharacter;
-			Rectangle r = new Rectangle(Left, Top, Size.Width - 4, Height);
-			e.Graphics.Clear(Parent.BackColor);
-			e.Graphics.DrawString(this.Text, this.Font, new SolidBrush(this.ForeColor), r, sf);
+			using (StringFormat sf = new StringFormat())
+			using (SolidBrush brush = new SolidBrush(this.ForeColor))
+			{
+				sf.Trimming = StringTrimming.EllipsisCharacter;
+				Rectangle r = new Rectangle(0, 0, Size.Width - 4, Height);
+				e.Graphics.Clear(Parent.BackColor);
+				e.Graphics.DrawString(this.Text, this.Font, brush, r, sf);
+			}
 		}
 
 		/// <summary>

@@ -59,6 +59,10 @@ namespace Rss.View
 			{ 
 				settings = new WindowSettings(f);
 			}
+			catch(System.InvalidOperationException)	// the serializer wraps errors in the XML
+			{ 
+				settings = new WindowSettings(f);
+			}
 			finally 
 			{
 				if (reader != null) 

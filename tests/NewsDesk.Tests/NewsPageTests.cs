@@ -114,8 +114,10 @@ namespace NewsDesk.Tests
 			headlines.PerformClick();                 // search in headlines
 			Assert.Equal("Second story", ((RssItem)Assert.Single(List.Items.Cast<ListViewItem>()).Tag).Title);
 
+			Ui.PumpUntil(() => statusBar.SearchPanel.Visible);
 			criteria.Keywords = "";
 			statusBar.SearchPanel.Criteria = criteria;
+			Assert.Single(Dialogs.All<PictureBox>(statusBar), p => p.Visible);   // the search icon, no cancel icon
 			headlines.PerformClick();
 			Assert.Equal(2, List.Items.Count);
 			((RssItem)one.Items[0]).Unread = false;

@@ -84,7 +84,7 @@ namespace NewsDesk.Tests
 		[Fact]
 		public void BrokenSettingsFilesStartWithDefaults()
 		{
-			foreach (string name in new[] { "Preferences.xml", "Subscriptions.xml", "NewsIsFree.xml" })
+			foreach (string name in new[] { "Preferences.xml", "Subscriptions.xml", "NewsIsFree.xml", "NewsDesk.xml" })
 				File.WriteAllText(Path.Combine(settings, name), "<broken");
 			Dialogs.When(d => Dialogs.Click(d, "Start Using NewsDesk"));
 			using (Form main = new Desk(settings))

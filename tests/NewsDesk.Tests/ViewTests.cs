@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Obvenia.Windows.Forms;
@@ -31,13 +32,23 @@ namespace NewsDesk.Tests
 			File.WriteAllText(opml, "<opml><body><outline text='Tech'><outline text='Alpha' xmlUrl='http://a.example/rss'/>"
 				+ "<outline text='Beta' xmlUrl='http://b.example/rss'/><outline text='Gamma news' xmlUrl='http://g.example/rss'/></outline>"
 				+ "<outline text='Sport'><outline text='Ball' xmlUrl='http://ball.example/rss'/></outline></body></opml>");
+			string broken = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".opml");
+			File.WriteAllText(broken, "<opml><body><outline");
 			Subscriptions subs = Subs();
 			using (AddChannelWizard wizard = new AddChannelWizard(subs, new Preferences(), (RssService)subs.Services[0]))
 			{
 				wizard.Show();
 				AcwChooseSourcePage source = Ui.Find<AcwChooseSourcePage>(wizard, "acwChooseSourcePage1");
-				Ui.Find<TextBox>(source, "fileText").Text = opml;
-				typeof(AcwChooseSourcePage).GetMethod("ImportDirectory", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(source, new object[] { opml });
+				TextBox file = Ui.Find<TextBox>(source, "fileText");
+				file.Text = broken;
+				for (int tries = 0; tries < 2; tries++)
+				{
+					Next(wizard);                                        // reads the file typed by hand
+					Ui.PumpUntil(() => source.AllowNext);
+				}
+				Assert.Equal(0, Step(wizard));                           // a file that cannot be read goes no further
+				file.Text = opml;
+				Next(wizard);
 				Ui.PumpUntil(() => source.AllowNext);
 				Next(wizard);
 
@@ -84,6 +95,78 @@ namespace NewsDesk.Tests
 				Ui.Find<Button>(wizard, "cancelButton").PerformClick();
 				Assert.Null(wizard.UpdatedService);
 				Assert.Single(subs.Services);
+			}
+		}
+
+		private static void Raise(DragDropProvider provider, string handler, TreeView tree, EventArgs e)
+		{
+			typeof(DragDropProvider).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(provider, new object[] { tree, e });
+		}
+
+		private static DragEventArgs Drop(TreeView tree, TreeNode node, string data, DragDropEffects allowed)
+		{
+			System.Drawing.Point at = tree.PointToScreen(new System.Drawing.Point(node.Bounds.X + 2, node.Bounds.Y + 2));
+			return new DragEventArgs(new DataObject(DataFormats.StringFormat, data), 0, at.X, at.Y, allowed, DragDropEffects.None);
+		}
+
+		[Fact]
+		public void ChannelDraggedToAnotherTreeMovesAndDropsFollowTheSettings()
+		{
+			using (Form form = new Form())
+			{
+				TreeView from = new TreeView(), to = new TreeView();
+				to.Left = 200;
+				form.Controls.AddRange(new Control[] { from, to });
+				RssService source = new RssService("Source"), target = new RssService("Target");
+				RssChannel channel = new RssChannel("Moved");
+				source.Channels.Add(channel);
+				TreeNode sourceNode = from.Nodes.Add("Source"), channelNode = sourceNode.Nodes.Add("Moved"), targetNode = to.Nodes.Add("Target");
+				sourceNode.Tag = source;
+				channelNode.Tag = channel;
+				targetNode.Tag = target;
+				from.ExpandAll();
+				DragDropProvider provider = (DragDropProvider)Activator.CreateInstance(typeof(DragDropProvider), true);
+				foreach (TreeView tree in new[] { from, to })
+					provider.SetAllowMoveChannel(tree, true);
+				provider.SetAllowDropChannelUrl(to, false);
+				form.Show();
+
+				Raise(provider, "OnMouseDown", from, new MouseEventArgs(MouseButtons.Left, 1, channelNode.Bounds.X + 2, channelNode.Bounds.Y + 2, 0));
+				DragEventArgs move = Drop(to, targetNode, "RssChannel", DragDropEffects.Move);
+				Raise(provider, "OnDragOver", to, move);
+				Raise(provider, "OnDragDrop", to, move);
+				Assert.Same(channel, Assert.Single(target.Channels));
+				Assert.Empty(source.Channels);
+				Assert.Same(channelNode, Assert.Single(targetNode.Nodes.Cast<TreeNode>()));
+
+				DragEventArgs url = Drop(to, targetNode, "http://127.0.0.1:9/feed.xml", DragDropEffects.Copy);
+				Raise(provider, "OnDragEnter", to, url);
+				Assert.Equal(DragDropEffects.None, url.Effect);
+				Raise(provider, "OnDragOver", to, url);
+				Raise(provider, "OnDragDrop", to, url);
+				Assert.Single(target.Channels);                          // this tree takes no dropped addresses
+			}
+		}
+
+		[Fact]
+		public void TruncatingLabelDrawsItsTextInsideItself()
+		{
+			using (Form form = new Form())
+			using (System.Drawing.Bitmap drawn = new System.Drawing.Bitmap(120, 30))
+			{
+				TruncatingLabel label = new TruncatingLabel();
+				label.Text = "WWWWWWWW";
+				label.SetBounds(200, 100, 120, 30);                     // away from the form's corner
+				form.BackColor = System.Drawing.Color.White;
+				label.ForeColor = System.Drawing.Color.Black;
+				form.Controls.Add(label);
+				form.Show();
+				label.DrawToBitmap(drawn, new System.Drawing.Rectangle(0, 0, 120, 30));
+				bool inked = false;
+				for (int x = 0; x < drawn.Width; x++)
+					for (int y = 0; y < drawn.Height; y++)
+						inked |= drawn.GetPixel(x, y).GetBrightness() < 0.5f;
+				Assert.True(inked);
 			}
 		}
 
