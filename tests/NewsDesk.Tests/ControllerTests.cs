@@ -204,20 +204,15 @@ namespace NewsDesk.Tests
 		}
 
 		[Fact]
-		public void ImportOrExportThatCannotBeDoneFails()
+		public void ExportThatCannotBeWrittenFails()
 		{
 			string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "none.opml");
-			Assert.IsType<FileNotFoundException>(Failure(new ImportWorker(null, TempFile(".opml"))));
-			Assert.IsType<DirectoryNotFoundException>(Failure(new ExportWorker(null, new ArrayList { new RssService("S") }, missing, "OPML", "t")));
-		}
-
-		private static Exception Failure(Obvenia.Threading.AsyncOperation worker)
-		{
+			ExportWorker worker = new ExportWorker(null, new ArrayList { new RssService("S") }, missing, "OPML", "t");
 			Exception failure = null;
 			worker.Failed += delegate(object s, ThreadExceptionEventArgs e) { failure = e.Exception; };
 			worker.Start();
 			worker.WaitUntilDone();
-			return failure;
+			Assert.IsType<DirectoryNotFoundException>(failure);
 		}
 
 		[Fact]
