@@ -82,14 +82,7 @@ namespace Rss.Controller
 				if (webResponse == null)
 					return;
 
-				// gzip was requested in PrepareHttpRequest, so a gzip-encoded body has to be
-				// unwrapped here before XML parsing.
-				if (webResponse is HttpWebResponse && ((HttpWebResponse) webResponse).ContentEncoding.Equals("gzip"))
-				{
-					GZipInputStream gstream = new GZipInputStream(webResponse.GetResponseStream());
-					reader = new XmlTextReader(gstream);
-				} else
-					reader = new XmlTextReader(webResponse.GetResponseStream());
+				reader = new XmlTextReader(GetResponseStream(webResponse));
 				// Setting the resolver to null stops the reader from fetching external DTDs or
 				// entities referenced by the feed.
 				reader.XmlResolver = null;
@@ -118,10 +111,7 @@ namespace Rss.Controller
 					if (webResponse == null)
 						return;
 
-					Stream stream = webResponse.GetResponseStream();
-					if (webResponse is HttpWebResponse && ((HttpWebResponse) webResponse).ContentEncoding.Equals("gzip"))
-						stream = new GZipInputStream(stream);
-					sr = new StreamReader(stream);
+					sr = new StreamReader(GetResponseStream(webResponse));
 
 					reader = new XmlTextReader(sr);
 					reader.XmlResolver = null;
@@ -188,6 +178,18 @@ namespace Rss.Controller
 			else
 				throw new UnrecognizedFormatException();
 			
+		}
+
+		/// <summary>
+		/// gzip was requested in PrepareHttpRequest, so a gzip-encoded body is unwrapped here
+		/// before XML parsing.
+		/// </summary>
+		private static Stream GetResponseStream(WebResponse response)
+		{
+			Stream stream = response.GetResponseStream();
+			if (response is HttpWebResponse && ((HttpWebResponse) response).ContentEncoding.Equals("gzip"))
+				stream = new GZipInputStream(stream);
+			return stream;
 		}
 
 		private WebResponse GetWebResponse(RssChannel channel)
