@@ -135,9 +135,7 @@ namespace Rss.Model {
 				XmlSerializer s = new XmlSerializer(typeof(NewsIsFreeAccount));
 				tr = new StreamReader(file);
 				NewsIsFree.Account = (NewsIsFreeAccount)s.Deserialize(tr);
-			} catch(XmlException) { 
-				NewsIsFree.Account = new NewsIsFreeAccount();
-			} catch(InvalidOperationException) { // the serializer wraps errors in the XML
+			} catch(Exception e) when (e is XmlException || e is InvalidOperationException) { // the serializer wraps errors in the XML
 				NewsIsFree.Account = new NewsIsFreeAccount();
 			} finally {
 				if(tr != null) tr.Close();

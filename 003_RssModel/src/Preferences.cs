@@ -55,9 +55,7 @@ namespace Rss.Model {
 				XmlSerializer serializer = new XmlSerializer(typeof(Preferences));
 				textReader = new StreamReader(file);
 				p = (Preferences)serializer.Deserialize(textReader);
-			} catch(XmlException) {
-				p = new Preferences();
-			} catch(System.InvalidOperationException) { // the serializer wraps errors in the XML
+			} catch(System.Exception e) when (e is XmlException || e is System.InvalidOperationException) { // the serializer wraps errors in the XML
 				p = new Preferences();
 			}
 			finally {

@@ -86,12 +86,7 @@ namespace Rss.Model
 				reader = new StreamReader(file);
 				subscriptions = (Subscriptions)serializer.Deserialize(reader);
 			}
-			catch (XmlException)
-			{
-				subscriptions = new Subscriptions();
-				subscriptions.AddBasicChannels();
-			}
-			catch (InvalidOperationException)	// the serializer wraps errors in the XML
+			catch (Exception e) when (e is XmlException || e is InvalidOperationException)	// the serializer wraps errors in the XML
 			{
 				subscriptions = new Subscriptions();
 				subscriptions.AddBasicChannels();

@@ -55,11 +55,7 @@ namespace Rss.View
 				reader = new StreamReader(file);
 				settings = (WindowSettings)xml.Deserialize(reader);
 			} 
-			catch(System.Xml.XmlException) 
-			{ 
-				settings = new WindowSettings(f);
-			}
-			catch(System.InvalidOperationException)	// the serializer wraps errors in the XML
+			catch(System.Exception e) when (e is System.Xml.XmlException || e is System.InvalidOperationException)	// the serializer wraps errors in the XML
 			{ 
 				settings = new WindowSettings(f);
 			}
