@@ -27,7 +27,7 @@ namespace Groove
     /// The nonce is read from the registry on every access, not cached, so each service call sends
     /// the value current at that moment.
     /// </summary>
-    private string _grooveNonce { get { return (string) _grooveWebServicesRegKey.GetValue("WebServicesNonce"); } }
+    private string GrooveNonce { get { return (string) _grooveWebServicesRegKey.GetValue("WebServicesNonce"); } }
 
     private System.Collections.ArrayList _accountItems;
     private System.Collections.ArrayList _spaceItems;
@@ -556,7 +556,7 @@ namespace Groove
 
       Groove.GrooveAccounts.GrooveAccounts ga = new Groove.GrooveAccounts.GrooveAccounts();
       ga.GrooveHeaderValue = new Groove.GrooveAccounts.GrooveHeader();
-      ga.GrooveHeaderValue.GrooveNonce = _grooveNonce;
+      ga.GrooveHeaderValue.GrooveNonce = GrooveNonce;
       ga.Url = _grooveHost + "/GWS/Groove/1.0/Accounts/";
         
       Account[] accounts = ga.Read();
@@ -578,7 +578,7 @@ namespace Groove
         // identities of the account are merged into one list.
         gss.Url = _grooveHost + identity.Spaces;
         gss.GrooveHeaderValue = new Groove.GrooveSpaces.GrooveHeader();
-        gss.GrooveHeaderValue.GrooveNonce = _grooveNonce;
+        gss.GrooveHeaderValue.GrooveNonce = GrooveNonce;
         // The spaces service is scoped to the identity, so its URI must travel in the header along
         // with the nonce.
         gss.GrooveHeaderValue.GrooveIdentityURL = identity.URI;
@@ -607,7 +607,7 @@ namespace Groove
       Groove.GrooveTools.GrooveTools gt = new Groove.GrooveTools.GrooveTools();
       gt.GrooveHeaderValue = new Groove.GrooveTools.GrooveHeader();
       gt.Url = _grooveHost + space.Tools;
-      gt.GrooveHeaderValue.GrooveNonce = _grooveNonce;
+      gt.GrooveHeaderValue.GrooveNonce = GrooveNonce;
       // The space carries the identity it belongs to, and that identity is reused for listing its
       // tools and for posting.
       gt.GrooveHeaderValue.GrooveIdentityURL = space.IdentityURL;
@@ -640,7 +640,7 @@ namespace Groove
       gd.GrooveHeaderValue = new Groove.GrooveDiscussion.GrooveHeader();
       // The entry is created at the discussion's data path, relative to the local host.
       gd.Url = _grooveHost + discussion.Data;
-      gd.GrooveHeaderValue.GrooveNonce = _grooveNonce;
+      gd.GrooveHeaderValue.GrooveNonce = GrooveNonce;
       gd.GrooveHeaderValue.GrooveIdentityURL = space.IdentityURL;
 
       log.Debug("GrooveHeaderValue.Url: " + gd.Url);

@@ -106,18 +106,18 @@ namespace Obvenia.EmbeddedIE
 			// Every call of this control writes to its own file, so each RenderHtml replaces the
 			// page shown by the previous one.
 			string path=tempPage;
-			StreamWriter rc12=new StreamWriter(path);
+			StreamWriter writer=new StreamWriter(path);
 
-			rc12.WriteLine("<!DOCTYPE html PUBLIC '-//W3C//DTD XHTML 1.0 Transitional//EN'\r\n" +
+			writer.WriteLine("<!DOCTYPE html PUBLIC '-//W3C//DTD XHTML 1.0 Transitional//EN'\r\n" +
 				"\t\t\t\t'http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd'>\r\n" +
 				"\t\t\t\t<html xmlns='http://www.w3.org/1999/xhtml' lang='en'>\r\n" +
 				"\t\t\t\t<head>\r\n" +
 				"\t\t\t\t\t<meta http-equiv='content-type' content='text/html;charset=UTF-8'>");
 			// The stylesheet link is relative, so it resolves against the temp folder where this
 			// page is written.
-			rc12.WriteLine("<link href='template.css' rel='stylesheet' type='text/css'>");
-			rc12.WriteLine("<STYLE>");
-			rc12.WriteLine("body, p, ul\r\n" +
+			writer.WriteLine("<link href='template.css' rel='stylesheet' type='text/css'>");
+			writer.WriteLine("<STYLE>");
+			writer.WriteLine("body, p, ul\r\n" +
 				"\t\t\t\t\t{\r\n" +
 				"\t\t\t\t\t\tcolor: #000000;\r\n" +
 				"\t\t\t\t\t\tbackground-color: #fff;\r\n" +
@@ -156,15 +156,15 @@ namespace Obvenia.EmbeddedIE
 				"\t\t\t\t\ta.byline:hover { text-decoration: underline; background-color: transparent }\r\n" +
 				"\t\t\t\t\ta.byline { color: blue; font-weight: bold; text-decoration: none }");
 
-            rc12.WriteLine("</STYLE>");
-            rc12.WriteLine("</HEAD>");
-            rc12.WriteLine("<BODY bgcolor='#ffffff'>");
+            writer.WriteLine("</STYLE>");
+            writer.WriteLine("</HEAD>");
+            writer.WriteLine("<BODY bgcolor='#ffffff'>");
             // The fragment is inserted as raw markup with no escaping, so it must already be valid
             // HTML for the body.
-            rc12.WriteLine(html);
-            rc12.WriteLine("</BODY>");
-            rc12.Flush();
-            rc12.Close();
+            writer.WriteLine(html);
+            writer.WriteLine("</BODY>");
+            writer.Flush();
+            writer.Close();
 
 			return path;
 		}
@@ -194,8 +194,8 @@ namespace Obvenia.EmbeddedIE
 			browser.DocumentComplete -= new AxSHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(this.OnDocumentComplete);
 			// The cast assumes the loaded document is an HTML document; other content would make
 			// it throw.
-			HTMLDocumentClass phd = (HTMLDocumentClass)browser.Document;
-			templateTitle=phd.title;
+			HTMLDocumentClass document = (HTMLDocumentClass)browser.Document;
+			templateTitle=document.title;
 		}
 
 		private void browser_NavigateComplete2(object sender, AxSHDocVw.DWebBrowserEvents2_NavigateComplete2Event e)

@@ -67,7 +67,7 @@ namespace Rss.Controller
 				reader.WhitespaceHandling = WhitespaceHandling.Significant;
 				reader.MoveToContent();
 				// read the header
-				if (reader.LocalName.ToLower() == REEImportHeader)
+				if (reader.LocalName.ToLower() == OcsImportHeader)
 				{
 
 					if ((reader.GetAttribute("xmlns:ocs") !=  null) || (reader.GetAttribute("ocs") != null))
@@ -97,7 +97,7 @@ namespace Rss.Controller
 			}
 		}
 
-		private const string REEImportHeader = "rdf";
+		private const string OcsImportHeader = "rdf";
 		private FileStream stream;
 		private string importPath;
 		private ArrayList categories;

@@ -52,168 +52,168 @@ namespace Rss.Controller
 			// Id 0 stands for every category. It is kept first so it is the default selection.
 			Category c_All = new Category("All Categories", 0);
 
-			Category c_TopNews1 = new Category("Top News", 1);
-				c_TopNews1.Categories.Add(new Category("Tabloids", 75));
+			Category c_TopNews = new Category("Top News", 1);
+				c_TopNews.Categories.Add(new Category("Tabloids", 75));
 
-			Category c_Offbeat10 = new Category("Offbeat", 57);
+			Category c_Offbeat = new Category("Offbeat", 57);
 
-			Category c_VideoNews17 = new Category("Video News", 127);
+			Category c_VideoNews = new Category("Video News", 127);
 
 			// Regional has children at several depths: Africa and South America are added
 			// directly, while Asia, Europe, Middle East, North America and Pacific are grouped and
 			// added at the end, so the child order is Africa, South America, Asia, Europe, Middle
 			// East, North America, Pacific.
-			Category c_Regional6 = new Category("Regional", 10);
-				c_Regional6.Categories.Add(new Category("Africa", 45));
-				Category c_Asia10 = new Category("Asia", 43);
-					c_Asia10.Categories.Add(new Category("China", 85));
-					c_Asia10.Categories.Add(new Category("India", 112));
-					c_Asia10.Categories.Add(new Category("Japan", 86));
-				Category c_Europe16 = new Category("Europe", 41);
-					c_Europe16.Categories.Add(new Category("Austria", 116));
-					c_Europe16.Categories.Add(new Category("Eastern Europe", 44));
-					c_Europe16.Categories.Add(new Category("France", 35));
-					c_Europe16.Categories.Add(new Category("Germany", 36));
-					c_Europe16.Categories.Add(new Category("Greece", 113));
-					c_Europe16.Categories.Add(new Category("Ireland", 88));
-					c_Europe16.Categories.Add(new Category("Italy", 84));
-					c_Europe16.Categories.Add(new Category("Netherlands", 100));
-					c_Europe16.Categories.Add(new Category("Scandinavia", 87));
-					c_Europe16.Categories.Add(new Category("Spain", 114));
-					c_Europe16.Categories.Add(new Category("Switzerland", 53));
-					c_Europe16.Categories.Add(new Category("Turkey", 115));
-					c_Europe16.Categories.Add(new Category("UK", 37));
-				Category c_MiddleEast1 = new Category("Middle East", 78);
-					c_MiddleEast1.Categories.Add(new Category("Afghanistan", 89));
-					c_MiddleEast1.Categories.Add(new Category("Israel", 90));
-					c_MiddleEast1.Categories.Add(new Category("Pakistan", 91));
-				Category c_NorthAmerica1 = new Category("North America", 66);
-					c_NorthAmerica1.Categories.Add(new Category("Canada", 67));
-					c_NorthAmerica1.Categories.Add(new Category("United States", 38));
-				c_Regional6.Categories.Add(new Category("South America", 42));
-				Category c_Pacific4 = new Category("Pacific", 46);
-					c_Pacific4.Categories.Add(new Category("Australia", 110));
-					c_Pacific4.Categories.Add(new Category("New Zealand", 111));
+			Category c_Regional = new Category("Regional", 10);
+				c_Regional.Categories.Add(new Category("Africa", 45));
+				Category c_Asia = new Category("Asia", 43);
+					c_Asia.Categories.Add(new Category("China", 85));
+					c_Asia.Categories.Add(new Category("India", 112));
+					c_Asia.Categories.Add(new Category("Japan", 86));
+				Category c_Europe = new Category("Europe", 41);
+					c_Europe.Categories.Add(new Category("Austria", 116));
+					c_Europe.Categories.Add(new Category("Eastern Europe", 44));
+					c_Europe.Categories.Add(new Category("France", 35));
+					c_Europe.Categories.Add(new Category("Germany", 36));
+					c_Europe.Categories.Add(new Category("Greece", 113));
+					c_Europe.Categories.Add(new Category("Ireland", 88));
+					c_Europe.Categories.Add(new Category("Italy", 84));
+					c_Europe.Categories.Add(new Category("Netherlands", 100));
+					c_Europe.Categories.Add(new Category("Scandinavia", 87));
+					c_Europe.Categories.Add(new Category("Spain", 114));
+					c_Europe.Categories.Add(new Category("Switzerland", 53));
+					c_Europe.Categories.Add(new Category("Turkey", 115));
+					c_Europe.Categories.Add(new Category("UK", 37));
+				Category c_MiddleEast = new Category("Middle East", 78);
+					c_MiddleEast.Categories.Add(new Category("Afghanistan", 89));
+					c_MiddleEast.Categories.Add(new Category("Israel", 90));
+					c_MiddleEast.Categories.Add(new Category("Pakistan", 91));
+				Category c_NorthAmerica = new Category("North America", 66);
+					c_NorthAmerica.Categories.Add(new Category("Canada", 67));
+					c_NorthAmerica.Categories.Add(new Category("United States", 38));
+				c_Regional.Categories.Add(new Category("South America", 42));
+				Category c_Pacific = new Category("Pacific", 46);
+					c_Pacific.Categories.Add(new Category("Australia", 110));
+					c_Pacific.Categories.Add(new Category("New Zealand", 111));
 				// Regional ends up with the deepest tree here: Regional, then Asia, then China.
-				c_Regional6.Categories.AddRange(new Category[] { c_Asia10, c_Europe16, c_MiddleEast1, c_NorthAmerica1, c_Pacific4 });
+				c_Regional.Categories.AddRange(new Category[] { c_Asia, c_Europe, c_MiddleEast, c_NorthAmerica, c_Pacific });
 
-			Category c_BusinessandEconomy8 = new Category("Business and Economy", 15);
-				c_BusinessandEconomy8.Categories.Add(new Category("Analysts", 72));
-				c_BusinessandEconomy8.Categories.Add(new Category("Companies", 26));
-				c_BusinessandEconomy8.Categories.Add(new Category("Finance", 14));
-				c_BusinessandEconomy8.Categories.Add(new Category("Jobs", 29));
-				c_BusinessandEconomy8.Categories.Add(new Category("Marketing", 61));
-				c_BusinessandEconomy8.Categories.Add(new Category("Stocks and Shares", 25));
+			Category c_BusinessandEconomy = new Category("Business and Economy", 15);
+				c_BusinessandEconomy.Categories.Add(new Category("Analysts", 72));
+				c_BusinessandEconomy.Categories.Add(new Category("Companies", 26));
+				c_BusinessandEconomy.Categories.Add(new Category("Finance", 14));
+				c_BusinessandEconomy.Categories.Add(new Category("Jobs", 29));
+				c_BusinessandEconomy.Categories.Add(new Category("Marketing", 61));
+				c_BusinessandEconomy.Categories.Add(new Category("Stocks and Shares", 25));
 
-			Category c_Sports9 = new Category("Sports", 31);
-				c_Sports9.Categories.Add(new Category("Motor", 71));
-				c_Sports9.Categories.Add(new Category("Rugby", 120));
-				c_Sports9.Categories.Add(new Category("Soccer", 64));
+			Category c_Sports = new Category("Sports", 31);
+				c_Sports.Categories.Add(new Category("Motor", 71));
+				c_Sports.Categories.Add(new Category("Rugby", 120));
+				c_Sports.Categories.Add(new Category("Soccer", 64));
 
-			Category c_Entertainment12 = new Category("Entertainment", 32);
-				c_Entertainment12.Categories.Add(new Category("Auto", 56));
-				c_Entertainment12.Categories.Add(new Category("Books", 60));
-				c_Entertainment12.Categories.Add(new Category("Celebrities", 52));
-				c_Entertainment12.Categories.Add(new Category("Erotic", 58));
-				c_Entertainment12.Categories.Add(new Category("Games", 3));
-				c_Entertainment12.Categories.Add(new Category("Humor", 4));
-				c_Entertainment12.Categories.Add(new Category("Lifestyle", 40));
-				c_Entertainment12.Categories.Add(new Category("Movies", 11));
-				c_Entertainment12.Categories.Add(new Category("Music", 7));
-				c_Entertainment12.Categories.Add(new Category("Travel", 20));
+			Category c_Entertainment = new Category("Entertainment", 32);
+				c_Entertainment.Categories.Add(new Category("Auto", 56));
+				c_Entertainment.Categories.Add(new Category("Books", 60));
+				c_Entertainment.Categories.Add(new Category("Celebrities", 52));
+				c_Entertainment.Categories.Add(new Category("Erotic", 58));
+				c_Entertainment.Categories.Add(new Category("Games", 3));
+				c_Entertainment.Categories.Add(new Category("Humor", 4));
+				c_Entertainment.Categories.Add(new Category("Lifestyle", 40));
+				c_Entertainment.Categories.Add(new Category("Movies", 11));
+				c_Entertainment.Categories.Add(new Category("Music", 7));
+				c_Entertainment.Categories.Add(new Category("Travel", 20));
 
-			Category c_PRReleases9 = new Category("PR Releases", 104);
-				c_PRReleases9.Categories.Add(new Category("Companies", 121));
+			Category c_PRReleases = new Category("PR Releases", 104);
+				c_PRReleases.Categories.Add(new Category("Companies", 121));
 				// Consumer is a third-level node under PR Releases, which gives full names such as
 				// "PR Releases : Consumer : IT".
-				Category c_Consumer15 = new Category("Consumer", 81);
-					c_Consumer15.Categories.Add(new Category("Telecom", 105));
-					c_Consumer15.Categories.Add(new Category("IT", 106));
-				c_PRReleases9.Categories.Add(c_Consumer15);
+				Category c_Consumer = new Category("Consumer", 81);
+					c_Consumer.Categories.Add(new Category("Telecom", 105));
+					c_Consumer.Categories.Add(new Category("IT", 106));
+				c_PRReleases.Categories.Add(c_Consumer);
 
-			Category c_Industries18 = new Category("Industries", 122);
-				c_Industries18.Categories.Add(new Category("Institutions", 34));
-				c_Industries18.Categories.Add(new Category("Industries", 30));
-				c_Industries18.Categories.Add(new Category("Agriculture", 123));
-				c_Industries18.Categories.Add(new Category("Automotive", 92));
-				c_Industries18.Categories.Add(new Category("Aviation", 124));
-				c_Industries18.Categories.Add(new Category("Biotech", 93));
-				c_Industries18.Categories.Add(new Category("Chemicals", 118));
-				c_Industries18.Categories.Add(new Category("Energy", 95));
-				c_Industries18.Categories.Add(new Category("Entertainment", 96));
-				c_Industries18.Categories.Add(new Category("Financial Services", 94));
-				c_Industries18.Categories.Add(new Category("Food/Beverage", 125));
-				c_Industries18.Categories.Add(new Category("Health", 97));
-				c_Industries18.Categories.Add(new Category("High Tech", 98));
-				c_Industries18.Categories.Add(new Category("Hospitality", 126));
-				c_Industries18.Categories.Add(new Category("Law", 80));
-				c_Industries18.Categories.Add(new Category("Metals", 99));
-				c_Industries18.Categories.Add(new Category("Press and Media", 27));
-				c_Industries18.Categories.Add(new Category("Retail", 101));
-				c_Industries18.Categories.Add(new Category("Telecom", 54));
+			Category c_Industries = new Category("Industries", 122);
+				c_Industries.Categories.Add(new Category("Institutions", 34));
+				c_Industries.Categories.Add(new Category("Industries", 30));
+				c_Industries.Categories.Add(new Category("Agriculture", 123));
+				c_Industries.Categories.Add(new Category("Automotive", 92));
+				c_Industries.Categories.Add(new Category("Aviation", 124));
+				c_Industries.Categories.Add(new Category("Biotech", 93));
+				c_Industries.Categories.Add(new Category("Chemicals", 118));
+				c_Industries.Categories.Add(new Category("Energy", 95));
+				c_Industries.Categories.Add(new Category("Entertainment", 96));
+				c_Industries.Categories.Add(new Category("Financial Services", 94));
+				c_Industries.Categories.Add(new Category("Food/Beverage", 125));
+				c_Industries.Categories.Add(new Category("Health", 97));
+				c_Industries.Categories.Add(new Category("High Tech", 98));
+				c_Industries.Categories.Add(new Category("Hospitality", 126));
+				c_Industries.Categories.Add(new Category("Law", 80));
+				c_Industries.Categories.Add(new Category("Metals", 99));
+				c_Industries.Categories.Add(new Category("Press and Media", 27));
+				c_Industries.Categories.Add(new Category("Retail", 101));
+				c_Industries.Categories.Add(new Category("Telecom", 54));
 
-			Category c_Health19 = new Category("Health", 23);
-				c_Health19.Categories.Add(new Category("Diseases", 69));
-				c_Health19.Categories.Add(new Category("Wellness", 70));
+			Category c_Health = new Category("Health", 23);
+				c_Health.Categories.Add(new Category("Diseases", 69));
+				c_Health.Categories.Add(new Category("Wellness", 70));
 
-			Category c_Science20 = new Category("Science", 9);
-				c_Science20.Categories.Add(new Category("Genetics", 76));
-				c_Science20.Categories.Add(new Category("Nature", 199));
-				c_Science20.Categories.Add(new Category("Space", 68));
+			Category c_Science = new Category("Science", 9);
+				c_Science.Categories.Add(new Category("Genetics", 76));
+				c_Science.Categories.Add(new Category("Nature", 199));
+				c_Science.Categories.Add(new Category("Space", 68));
 
-			Category c_Society21 = new Category("Society", 55);
-				c_Society21.Categories.Add(new Category("Culture and Art", 12));
-				c_Society21.Categories.Add(new Category("Education", 63));
-				c_Society21.Categories.Add(new Category("Gay", 65));
-				c_Society21.Categories.Add(new Category("Politics", 16));
+			Category c_Society = new Category("Society", 55);
+				c_Society.Categories.Add(new Category("Culture and Art", 12));
+				c_Society.Categories.Add(new Category("Education", 63));
+				c_Society.Categories.Add(new Category("Gay", 65));
+				c_Society.Categories.Add(new Category("Politics", 16));
 
-			Category c_Technology23 = new Category("Technology", 21);
-				c_Technology23.Categories.Add(new Category("Computer", 17));
-				c_Technology23.Categories.Add(new Category("Apple", 73));
-				c_Technology23.Categories.Add(new Category("PDA", 48));
-				c_Technology23.Categories.Add(new Category("Unix", 2));
-				c_Technology23.Categories.Add(new Category("Windows", 74));
+			Category c_Technology = new Category("Technology", 21);
+				c_Technology.Categories.Add(new Category("Computer", 17));
+				c_Technology.Categories.Add(new Category("Apple", 73));
+				c_Technology.Categories.Add(new Category("PDA", 48));
+				c_Technology.Categories.Add(new Category("Unix", 2));
+				c_Technology.Categories.Add(new Category("Windows", 74));
 
-			Category c_Graphics24 = new Category("Graphics", 83);
+			Category c_Graphics = new Category("Graphics", 83);
 
-			Category c_Geek29 = new Category("Geek", 8);
+			Category c_Geek = new Category("Geek", 8);
 
-			Category c_Internet31 = new Category("Internet", 33);
-				c_Internet31.Categories.Add(new Category("B2B", 13));
-				c_Internet31.Categories.Add(new Category("CyberCulture", 49));
-				c_Internet31.Categories.Add(new Category("Design and Content", 50));
-				c_Internet31.Categories.Add(new Category("Peer to Peer", 77));
-				c_Internet31.Categories.Add(new Category("Search Engines", 131));
-				c_Internet31.Categories.Add(new Category("XML", 109));
+			Category c_Internet = new Category("Internet", 33);
+				c_Internet.Categories.Add(new Category("B2B", 13));
+				c_Internet.Categories.Add(new Category("CyberCulture", 49));
+				c_Internet.Categories.Add(new Category("Design and Content", 50));
+				c_Internet.Categories.Add(new Category("Peer to Peer", 77));
+				c_Internet.Categories.Add(new Category("Search Engines", 131));
+				c_Internet.Categories.Add(new Category("XML", 109));
 
-			Category c_PressandMagazines33 = new Category("Press and Magazines", 24);
+			Category c_PressandMagazines = new Category("Press and Magazines", 24);
 
-			Category c_Software35 = new Category("Software", 19);
-				c_Software35.Categories.Add(new Category("Games", 130));
+			Category c_Software = new Category("Software", 19);
+				c_Software.Categories.Add(new Category("Games", 130));
 				// Programming Languages is nested under Software, so PHP and Java sit at the third
 				// level.
-				Category c_ProgrammingLanguages1 = new Category("Programming Languages", 107);
-					c_ProgrammingLanguages1.Categories.Add(new Category("PHP", 108));
-					c_ProgrammingLanguages1.Categories.Add(new Category("Java", 128));
-				c_Software35.Categories.Add(c_ProgrammingLanguages1);
-				c_Software35.Categories.Add(new Category("Security", 51));
-				c_Software35.Categories.Add(new Category("ShareWare", 129));
+				Category c_ProgrammingLanguages = new Category("Programming Languages", 107);
+					c_ProgrammingLanguages.Categories.Add(new Category("PHP", 108));
+					c_ProgrammingLanguages.Categories.Add(new Category("Java", 128));
+				c_Software.Categories.Add(c_ProgrammingLanguages);
+				c_Software.Categories.Add(new Category("Security", 51));
+				c_Software.Categories.Add(new Category("ShareWare", 129));
 
-			Category c_Wireless37 = new Category("Wireless", 132);
+			Category c_Wireless = new Category("Wireless", 132);
 
-			Category c_Forums39 = new Category("Forums", 103);
+			Category c_Forums = new Category("Forums", 103);
 
-			Category c_Weblogs39 = new Category("Weblogs", 28);
-				c_Weblogs39.Categories.Add(new Category("Instant Outlines", 117));
+			Category c_Weblogs = new Category("Weblogs", 28);
+				c_Weblogs.Categories.Add(new Category("Instant Outlines", 117));
 
 			// The order of this array is the top-level display order, and "All Categories" stays
 			// at index 0.
-			categories.AddRange(new Category[] {c_All, c_TopNews1, c_Offbeat10, c_VideoNews17, c_Regional6,
-												   c_BusinessandEconomy8, c_Sports9, c_Entertainment12,
-												   c_PRReleases9, c_Industries18, c_Health19, c_Science20,
-												   c_Society21, c_Technology23, c_Graphics24, c_Geek29, c_Internet31,
-												   c_PressandMagazines33, c_Software35, c_Wireless37, c_Forums39,
-												   c_Weblogs39});
+			categories.AddRange(new Category[] {c_All, c_TopNews, c_Offbeat, c_VideoNews, c_Regional,
+												   c_BusinessandEconomy, c_Sports, c_Entertainment,
+												   c_PRReleases, c_Industries, c_Health, c_Science,
+												   c_Society, c_Technology, c_Graphics, c_Geek, c_Internet,
+												   c_PressandMagazines, c_Software, c_Wireless, c_Forums,
+												   c_Weblogs});
 
 			return categories;
 		}

@@ -253,7 +253,7 @@ namespace Rss.Controller
 	[Serializable]
 	sealed class UnrecognizedFormatException : Exception
 	{
-		private const string NoHeadlinesMsg = "NewsDesk does not recognize the RSS version of this channel. Please report this feed to support@newsdesk.example";
+		private const string UnrecognizedFormatMsg = "NewsDesk does not recognize the RSS version of this channel. Please report this feed to support@newsdesk.example";
 
 		public UnrecognizedFormatException () : base () {}
 		public UnrecognizedFormatException (string message) : base (message) {}
@@ -261,7 +261,7 @@ namespace Rss.Controller
 
 		public override string Message
 		{
-			get{return NoHeadlinesMsg;}
+			get{return UnrecognizedFormatMsg;}
 		}
 	}
 }
