@@ -539,7 +539,7 @@ namespace Groove
       {
         return;
       }
-      int grooveHTTPPort = (int) _grooveWebServicesRegKey.GetValue("GrooveLocalHTTPPort", (object) 9080);
+      int grooveHTTPPort = (int) _grooveWebServicesRegKey.GetValue("GrooveLocalHTTPPort", 9080);
 
       _grooveHost = "http://localhost:" + grooveHTTPPort.ToString();
 

@@ -2086,9 +2086,7 @@ namespace NewsDesk
 
 		private void UpdateForm()
 		{
-			FormWindowState ws = WindowState;
-
-			switch(ws)
+			switch(WindowState)
 			{
 				case FormWindowState.Minimized:
 				{

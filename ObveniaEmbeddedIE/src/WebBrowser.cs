@@ -105,8 +105,7 @@ namespace Obvenia.EmbeddedIE
 		{
 			// Every call of this control writes to its own file, so each RenderHtml replaces the
 			// page shown by the previous one.
-			string path=tempPage;
-			StreamWriter writer=new StreamWriter(path);
+			StreamWriter writer=new StreamWriter(tempPage);
 
 			writer.WriteLine("<!DOCTYPE html PUBLIC '-//W3C//DTD XHTML 1.0 Transitional//EN'\r\n" +
 				"\t\t\t\t'http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd'>\r\n" +
@@ -166,7 +165,7 @@ namespace Obvenia.EmbeddedIE
             writer.Flush();
             writer.Close();
 
-			return path;
+			return tempPage;
 		}
 
 		public void GotoUrl(string strURL)

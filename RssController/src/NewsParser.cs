@@ -201,16 +201,14 @@ namespace Rss.Controller
 
 			if (wreq is HttpWebRequest)
 			{
-				HttpWebRequest hreq = (HttpWebRequest) wreq;
-				PrepareHttpRequest(hreq, channel);
+				PrepareHttpRequest((HttpWebRequest) wreq, channel);
 			}
 			try
 			{
 				WebResponse resp = wreq.GetResponse();
 				if (resp is HttpWebResponse)
 				{
-					HttpWebResponse hresp = (HttpWebResponse) resp;
-					ProcessHttpResponse(hresp, channel);
+					ProcessHttpResponse((HttpWebResponse) resp, channel);
 				}
 				return resp;
 			}

@@ -42,7 +42,7 @@ namespace Rss.Controller
 				// wins.
 				if (_proxy == null)
 				{
-					_proxy = (INewsIsFree) XmlRpcProxyGen.Create((typeof(INewsIsFree)));
+					_proxy = (INewsIsFree) XmlRpcProxyGen.Create(typeof(INewsIsFree));
 					// The NewsIsFreeUrl setting, when given, replaces the address in XmlRpcUrl. It is read
 					// from the config file itself, as Mono's web services can replace AppSettings.
 					System.Configuration.KeyValueConfigurationElement url = System.Configuration.ConfigurationManager

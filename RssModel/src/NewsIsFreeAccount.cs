@@ -145,7 +145,7 @@ namespace Rss.Model {
 		static public void ToFile(string file) { 
 			FileInfo fi = new FileInfo(file);
 			// A read-only file is skipped without any message, so changes are lost without notice.
-			if(fi.Exists && ((int)fi.Attributes & (int)FileAttributes.ReadOnly) != 0) { // attempt to overwrite
+			if(fi.Exists && (fi.Attributes & FileAttributes.ReadOnly) != 0) { // attempt to overwrite
 				return;
 			}
 			try {

@@ -119,7 +119,7 @@ namespace Rss.Model {
 			return sb.ToString();
 		}
 		public virtual void RestoreDefaults() {
-			Font = new Font("Microsoft Sans Serif", (float) 9);
+			Font = new Font("Microsoft Sans Serif", 9F);
 			TextColor = Color.Black;
 			BackColor = Color.White;
 			IsDescriptionEnabled = true;

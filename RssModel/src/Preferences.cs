@@ -43,7 +43,7 @@ namespace Rss.Model {
 				return new Preferences();
 			}
 			// Only warns the user and still loads the file; ToFile will later skip saving.
-			if(((int)fi.Attributes & (int)FileAttributes.ReadOnly) != 0) {
+			if((fi.Attributes & FileAttributes.ReadOnly) != 0) {
 				MessageBox.Show("Your preferences file is marked Read-only. You may edit and change\n"
 					+ "preferences, however your changes will not be saved.\n\n"
 					+ "To correct this problem, remove the Read-only attribute from your\n"
@@ -65,7 +65,7 @@ namespace Rss.Model {
 		}
 		static public void ToFile(string file, Preferences prefs) { 
 			FileInfo fi = new FileInfo(file);
-			if(fi.Exists && ((int)fi.Attributes & (int)FileAttributes.ReadOnly) != 0) { // attempt to overwrite
+			if(fi.Exists && (fi.Attributes & FileAttributes.ReadOnly) != 0) { // attempt to overwrite
 				return;
 			}
 			try {

@@ -54,8 +54,7 @@ namespace Rss.View
 		#region IExtenderProvider Interface
 		bool IExtenderProvider.CanExtend(object target)
 		{
-			bool b = target is TreeView;
-			return b;
+			return target is TreeView;
 		}
 
 		public bool GetAllowMoveChannel(object target)
@@ -95,7 +94,7 @@ namespace Rss.View
 
 			// The cast gives null for a target that is not a TreeView, and attaching the handlers
 			// then throws.
-			TreeView host = (target as TreeView);
+			TreeView host = target as TreeView;
 
 			host.MouseDown += new MouseEventHandler(OnMouseDown);
 			host.MouseMove += new MouseEventHandler(OnMouseMove);
