@@ -13,7 +13,7 @@ namespace Rss.Model
 
 		public static DateTime ToDateTime(int timeT)
 		{
-			return TimeZone.CurrentTimeZone.ToLocalTime(unixOrigin + new TimeSpan((long)timeT * 10000000));
+			return TimeZone.CurrentTimeZone.ToLocalTime(unixOrigin + new TimeSpan(timeT * TimeSpan.TicksPerSecond));
 		}
 
 		public static int FromDateTime(DateTime time)
@@ -21,7 +21,7 @@ namespace Rss.Model
 			DateTime clone = new DateTime(time.Ticks);
 			clone = clone - TimeZone.CurrentTimeZone.GetUtcOffset(clone);
 			long elapsedTime = (clone.Ticks - unixOrigin.Ticks);
-			return (int)(elapsedTime / 10000000);
+			return (int)(elapsedTime / TimeSpan.TicksPerSecond);
 		}
 	}
 }
